@@ -1,0 +1,19 @@
+using UnityEngine;
+
+namespace BrassUnity {
+	
+	public class TutorialMenuButton : MonoBehaviour {
+
+		private IGameplayView view;
+		
+		void Start() {
+			view = GameObject.Find("02_UI").GetComponent<GameplayView>();
+		}
+		
+		public void AdvanceTutorialHandler() {
+			view.GoToTutorialMenu();
+		}
+		
+	}
+	
+}

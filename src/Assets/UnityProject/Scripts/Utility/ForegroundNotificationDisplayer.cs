@@ -1,0 +1,12 @@
+using UnityEngine;
+
+namespace BrassUnity
+{
+	public class ForegroundNotificationDisplayer : MonoBehaviour
+	{
+		private void Awake()
+		{
+			DontDestroyOnLoad(gameObject);
+		}
+	}
+}

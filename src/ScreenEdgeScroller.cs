@@ -1,0 +1,9 @@
+using UnityEngine;
+using BrassUnity;
+
+namespace BrassUnity
+{
+	public class ScreenEdgeScroller: MonoBehaviour
+	{
+	}
+}

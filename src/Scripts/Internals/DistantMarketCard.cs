@@ -1,0 +1,17 @@
+using System;
+
+namespace BrassInternals
+{
+	[Serializable]
+	public class DistantMarketCard
+	{
+		public DistantMarketCard(int change)
+		{
+			Change = change;
+		}
+
+		private DistantMarketCard() {}
+
+		public int Change { get; set; }
+	}
+}
