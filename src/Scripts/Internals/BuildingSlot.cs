@@ -22,7 +22,7 @@ namespace BrassInternals
 
 		private BuildingSlot() {}
 		
-		public static BuildingSlot Create(Type[] buildingTypes)
+		public static BuildingSlot Create(params Type[] buildingTypes)
 		{
 			foreach (Type buildingType in buildingTypes)
 			{

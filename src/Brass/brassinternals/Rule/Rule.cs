@@ -48,7 +48,7 @@ namespace BrassInternals
     {
         private Rule[] rules;
 
-        public OrRule(Rule[] rules)
+        public OrRule(params Rule[] rules)
         {
             this.rules = rules;
         }

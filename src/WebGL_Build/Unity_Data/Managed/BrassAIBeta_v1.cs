@@ -586,7 +586,7 @@ namespace BrassInternals
 
         private bool IsPlayerBuildingInRegion(Player player, Region region)
         {
-            using (System.Collections.Generic.List<BuildingSlot>.Enumerator enumerator = region.Slots.GetEnumerator())
+            using (System.Collections.Generic.IEnumerator<BuildingSlot> enumerator = ((System.Collections.Generic.IEnumerable<BuildingSlot>)region.Slots).GetEnumerator())
             {
                 while (enumerator.MoveNext())
                 {

@@ -1086,7 +1086,7 @@ namespace BrassInternals
                     c1 = currentPlayer.hand[0];
                 }
 
-                MultioperationAction a = new BuildLinkAction(c1, currentPlayer, c.R1, c.R2, validCoalSource);
+                Action a = new BuildLinkAction(c1, currentPlayer, c.R1, c.R2, validCoalSource);
                 if (a.IsLegal())
                 {
                     results.Add(c);

@@ -14,7 +14,7 @@ namespace BrassInternals
 
 		private CoalMine() : base() {}
 
-		public static CoalMine Create(int techLvl, Player owner, int instance)
+		public static CoalMine Create(int techLvl, Player owner, int instance = 0)
 		{
 			switch (techLvl)
 			{

@@ -9,7 +9,7 @@ namespace BrassInternals
 
 		private CottonMill() : base() {}
 
-		public static CottonMill Create(int techLvl, Player owner, int instance)
+		public static CottonMill Create(int techLvl, Player owner, int instance = 0)
 		{
 			switch (techLvl)
 			{

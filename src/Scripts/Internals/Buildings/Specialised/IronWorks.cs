@@ -12,7 +12,7 @@ namespace BrassInternals
 
 		private IronWorks() : base() {}
 
-		public static IronWorks Create(int techLvl, Player owner, int instance)
+		public static IronWorks Create(int techLvl, Player owner, int instance = 0)
 		{
 			switch (techLvl)
 			{

@@ -11,7 +11,7 @@ namespace BrassInternals
 
 		protected Port() : base() {}
 
-		public static Port Create(int techLvl, Player owner, int instance)
+		public static Port Create(int techLvl, Player owner, int instance = 0)
 		{
 			switch (techLvl)
 			{

@@ -11,7 +11,7 @@ namespace BrassInternals
 
 		private Shipyard() : base() {}
 
-		public static Shipyard Create(int techLvl, Player owner, int instance)
+		public static Shipyard Create(int techLvl, Player owner, int instance = 0)
 		{
 			switch (techLvl)
 			{
