@@ -481,6 +481,13 @@ namespace UnityEngine
 			{
 				if (pair.Key is Component && !(pair.Key is Transform))
 				{
+					((Component)pair.Value).Attached();
+				}
+			}
+			foreach (KeyValuePair<Object, Object> pair in map)
+			{
+				if (pair.Key is Component && !(pair.Key is Transform))
+				{
 					CopySerializedFields(pair.Key, pair.Value, map);
 				}
 			}
@@ -502,7 +509,7 @@ namespace UnityEngine
 			clone.transform.localScale = source.transform.localScale;
 			foreach (Component component in source.components)
 			{
-				map[component] = clone.AddComponentQuietly(component.GetType());
+				map[component] = clone.AddComponentQuietly(component.GetType(), false);
 			}
 			foreach (Transform child in source.transform.children)
 			{
@@ -658,8 +665,13 @@ namespace UnityEngine
 			return component;
 		}
 
-		// Adds the component (and those it requires) without calling Awake/OnEnable.
 		internal Component AddComponentQuietly(Type type)
+		{
+			return AddComponentQuietly(type, true);
+		}
+
+		// Adds the component (and those it requires) without calling Awake/OnEnable; a clone's components are attached once all are there.
+		internal Component AddComponentQuietly(Type type, bool attach)
 		{
 			if (type == typeof(Transform))
 			{
@@ -675,7 +687,7 @@ namespace UnityEngine
 			}
 			foreach (RequireComponent required in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
-				if (FindComponent(required.m_Type0) == null)
+				if (attach && FindComponent(required.m_Type0) == null)
 				{
 					AddComponent(required.m_Type0);
 				}
@@ -688,7 +700,10 @@ namespace UnityEngine
 			{
 				Engine.behaviours.Add(behaviour);
 			}
-			component.Attached();
+			if (attach)
+			{
+				component.Attached();
+			}
 			return component;
 		}
 
