@@ -526,7 +526,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					bool serialized = (field.IsPublic && !field.IsNotSerialized) || field.IsDefined(typeof(SerializeField), false);
+					bool serialized = (field.IsPublic && !field.IsDefined(typeof(NonSerializedAttribute), false)) || field.IsDefined(typeof(SerializeField), false);
 					if (!serialized || field.IsInitOnly || typeof(Delegate).IsAssignableFrom(field.FieldType))
 					{
 						continue;
@@ -823,7 +823,8 @@ namespace UnityEngine
 					}
 					MethodInfo method = Engine.FindMethod(behaviour.GetType(), methodName, 1);
 					object[] arguments = new object[] { value };
-					if (method == null || (value != null && !method.GetParameters()[0].ParameterType.IsInstanceOfType(value)))
+					if (method == null || (value != null && !method.GetParameters()[0].ParameterType.IsInstanceOfType(value))
+						|| (value == null && Engine.FindMethod(behaviour.GetType(), methodName, 0) != null))
 					{
 						method = Engine.FindMethod(behaviour.GetType(), methodName, 0);
 						arguments = null;
