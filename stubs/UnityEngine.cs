@@ -566,7 +566,7 @@ namespace UnityEngine
 
 		public override bool Equals(object other)
 		{
-			return other is Object ? this == (Object)other : (other == null && destroyed);
+			return ReferenceEquals(this, other) || (other == null && destroyed);
 		}
 
 		public override int GetHashCode()
