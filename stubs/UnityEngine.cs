@@ -526,7 +526,7 @@ namespace UnityEngine
 			{
 				foreach (FieldInfo field in type.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					bool serialized = (field.IsPublic && !field.IsNotSerialized) || field.IsDefined(typeof(SerializeField), false);
+					bool serialized = (field.IsPublic && !field.IsDefined(typeof(NonSerializedAttribute), false)) || field.IsDefined(typeof(SerializeField), false);
 					if (!serialized || field.IsInitOnly || typeof(Delegate).IsAssignableFrom(field.FieldType))
 					{
 						continue;
@@ -566,7 +566,7 @@ namespace UnityEngine
 
 		public override bool Equals(object other)
 		{
-			return other is Object ? this == (Object)other : (other == null && destroyed);
+			return ReferenceEquals(this, other) || (other == null && destroyed);
 		}
 
 		public override int GetHashCode()
@@ -823,7 +823,8 @@ namespace UnityEngine
 					}
 					MethodInfo method = Engine.FindMethod(behaviour.GetType(), methodName, 1);
 					object[] arguments = new object[] { value };
-					if (method == null || (value != null && !method.GetParameters()[0].ParameterType.IsInstanceOfType(value)))
+					if (method == null || (value != null && !method.GetParameters()[0].ParameterType.IsInstanceOfType(value))
+						|| (value == null && Engine.FindMethod(behaviour.GetType(), methodName, 0) != null))
 					{
 						method = Engine.FindMethod(behaviour.GetType(), methodName, 0);
 						arguments = null;
