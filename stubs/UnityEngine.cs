@@ -590,6 +590,8 @@ namespace UnityEngine
 			Engine.roots.Add(transformValue);
 		}
 
+		public int layer;
+
 		public bool activeSelf
 		{
 			get { return activeSelfValue; }
@@ -1619,7 +1621,8 @@ namespace UnityEngine
 	public enum ScreenOrientation
 	{
 		LandscapeLeft = 3,
-		LandscapeRight = 4
+		LandscapeRight = 4,
+		AutoRotation = 5
 	}
 
 	// No device: no orientation and no axis movement.

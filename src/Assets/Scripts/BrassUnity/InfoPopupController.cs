@@ -4,6 +4,7 @@ using System.Globalization;
 using BrassInternals;
 using static BrassInternals.GameLogic;
 using UnityEngine;
+using Action = System.Action;
 
 namespace BrassUnity
 {

@@ -4,6 +4,7 @@ using Holoville.HOTween;
 using Holoville.HOTween.Core;
 using Holoville.HOTween.Plugins.Core;
 using UnityEngine;
+using Action = System.Action;
 
 namespace BrassUnity
 {
