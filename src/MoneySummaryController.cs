@@ -3,6 +3,7 @@ using BrassInternals;
 using Holoville.HOTween.Core;
 using Holoville.HOTween;
 using UnityEngine;
+using Action = System.Action;
 
 namespace BrassUnity
 {

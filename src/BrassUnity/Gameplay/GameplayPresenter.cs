@@ -1,13 +1,10 @@
 using System.Collections.Generic;
 using System.Linq;
 using BrassInternals;
-using BrassInternals.StateMachine;
 using Frankfort.Threading;
 using Stateless;
 using UnityEngine;
 using Action = BrassInternals.Action;
-using Analytics = BrassInternals.Analytics;
-using Log = BrassInternals.Log;
 using System.Net;
 using System;
 using System.Threading;
@@ -3224,7 +3221,7 @@ namespace BrassUnity
         private NewTurnPopupLayout DecideWhichNewTurnPopupToShow()
         {
             var newTurnPopupLayout = new NewTurnPopupLayout();
-            newTurnPopupLayout.Layout = Layout.NORMAL_LAYOUT;
+            newTurnPopupLayout.Layout = Layout.Normal;
 
             if (GameLogic.GetCurrentTurnNumber() == 1 && GameState.Instance.Period == Periods.Channel)
             {
@@ -3310,7 +3307,7 @@ namespace BrassUnity
 
         private void SendEndGame()
         {
-            int winningPlayerId = GameLogic.GetBrassNetworkPlayer(GameLogic.OnlineGame.Players, GameLogic.GetPlayersInWinningOrder()[0]);
+            BrassNetworkPlayer winningPlayerId = GameLogic.GetBrassNetworkPlayer(GameLogic.OnlineGame.Players, GameLogic.GetPlayersInWinningOrder()[0]);
             playerTurnTransaction.EndGame(GameLogic.OnlineGame.Id, winningPlayerId);
         }
 

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using UnityEngine;
+using Action = BrassInternals.Action;
 
 namespace BrassUnity
 {

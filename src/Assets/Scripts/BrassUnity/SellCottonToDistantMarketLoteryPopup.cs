@@ -47,7 +47,7 @@ namespace BrassUnity
 		{
 			base.ShowPopup (onComplete);
 			RecoverGameState ();
-			HOTween.To (popupTransform, GameUIProperties.GenericPopupShowTime, new TweenParms ().Prop ("localPosition", new Vector3 (100f, 0f, 0f), true).Ease (EaseType.EaseInOutQuad));
+			HOTween.To (Popup.transform, GameUIProperties.GenericPopupShowTime, new TweenParms ().Prop ("localPosition", new Vector3 (100f, 0f, 0f), true).Ease (EaseType.EaseInOutQuad));
 			lotteryEnabled = true;
 			cancelButton.SetActive (true);
 			closeButton.SetActive (false);

@@ -3,6 +3,7 @@ using BrassInternals;
 using UnityEngine;
 using System;
 using Holoville.HOTween;
+using Action = System.Action;
 
 namespace BrassUnity
 {
@@ -10,6 +11,7 @@ namespace BrassUnity
     {
         [SerializeField]
         private Vector3 visiblePosition;
+        private KeyboardInputManager keyboardInputManager;
 
         private Transform popup;
 

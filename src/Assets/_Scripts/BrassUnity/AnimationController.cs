@@ -6,6 +6,7 @@ namespace BrassUnity
     using System;
     using System.Collections.Generic;
     using UnityEngine;
+    using Action = System.Action;
 
     public class AnimationController : MonoBehaviour
     {

@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using BrassInternals;
 using Holoville.HOTween.Core;
 using Holoville.HOTween;
+using Action = System.Action;
 
 
 namespace BrassUnity

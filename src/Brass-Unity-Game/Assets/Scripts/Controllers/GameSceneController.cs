@@ -1,7 +1,6 @@
 using UnityEngine;
 
 using BrassInternals;
-using BrassInternals.Rendering;
 
 namespace BrassUnity
 {

@@ -29,7 +29,7 @@ namespace BrassUnity
 			LogEvent(eventCategory, eventAction, null, 0);
 		}
 
-		public static void LogEvent(string eventCategory, string eventAction, string eventLabel, long value)
+		public static void LogEvent(string eventCategory, string eventAction, string eventLabel, long value = 0)
 		{
 			if (GA != null)
 			{

@@ -2,6 +2,7 @@ using System;
 using Stateless;
 using BrassInternals;
 using UnityEngine;
+using Action = System.Action;
 
 namespace BrassUnity
 {

@@ -3,7 +3,6 @@ namespace BrassUnity
     using BrassInternals;
     using Holoville.HOTween; 
     using Holoville.HOTween.Core;
-    using UI;
     using UnityEngine;
 
     public class CardController : MonoBehaviour
