@@ -26,7 +26,10 @@ public static class Program
 		},
 		{ "GameScene", () =>
 			{
+				GameObject.Find("00_Scene/GameSceneController").AddComponent<GameSceneController>();
 				GameObject.Find("00_Scene/KeyboardInputManager").AddComponent<KeyboardInputManager>();
+				GameObject.Find("02_UI").AddComponent<GameplayView>();
+				GameObject.Find("02_UI").AddComponent<AnimationController>();
 				GameObject.Find("LoadingScreen").AddComponent<LoadingScreenComponent>();
 			}
 		},

@@ -776,6 +776,8 @@ namespace Holoville.HOTween.Core
 			return null;
 		}
 
+		private bool setterFailed;
+
 		internal void Apply(object target, float fraction)
 		{
 			if (valueAt == null)
@@ -785,7 +787,20 @@ namespace Holoville.HOTween.Core
 			object value = valueAt(fraction);
 			if (property != null)
 			{
-				property.SetValue(target, value);
+				// A setter that fails (a blank scene leaves the behaviour's scene references unset) is told once; the tween
+				// still runs its time and calls back, as it does in the game where the setter works.
+				try
+				{
+					property.SetValue(target, value);
+				}
+				catch (System.Reflection.TargetInvocationException e)
+				{
+					if (!setterFailed)
+					{
+						setterFailed = true;
+						UnityEngine.Debug.LogWarning("HOTween: setting " + property.Name + " on " + target + " failed: " + e.InnerException.Message);
+					}
+				}
 			}
 			else
 			{

@@ -245,7 +245,24 @@ namespace BrassInternals
 			{
 				if (c.UnityID == unityID) return c;
 			}
+			// A tile taken off its stack by a develop is still found (the view shows it while the develop is replayed).
+			Building developed;
+			if (buildingsSeenInStacks.TryGetValue(unityID, out developed)) return developed;
 			return null;
+		}
+
+		private static readonly Dictionary<string, Building> buildingsSeenInStacks = new Dictionary<string, Building>();
+
+		private static void RememberStackedBuildings(GameState s)
+		{
+			buildingsSeenInStacks.Clear();
+			foreach (Player p in s.Players)
+			{
+				foreach (Building b in GetStackedBuildings(p))
+				{
+					buildingsSeenInStacks[b.UnityID] = b;
+				}
+			}
 		}
 
 		/// <summary>
@@ -450,6 +467,7 @@ namespace BrassInternals
 				Connection.UpdateCurrentRoutes();
 				s.RestoreHistory(history);
 			}
+			RememberStackedBuildings(s);
 			GameStatistics.Instance.Initialize(s.Players);
 		}
 
@@ -618,6 +636,7 @@ namespace BrassInternals
 				s.ComplexActionInProgress = null;
 				s.IsEndOfPeriod = false;
 				Connection.InitRoutes();
+				RememberStackedBuildings(s);
 				GameStatistics.Instance.Initialize(players);
 			}
 		}
