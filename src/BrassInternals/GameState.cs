@@ -130,7 +130,8 @@ namespace BrassInternals
 		}
 
 		/// <summary>
-		/// The position on the distant market's demand track.
+		/// The position on the distant market's demand track, 0 (no demand) to its top; the event tells
+		/// the change asked for (the tile drawn), even where the marker stops at 0.
 		/// </summary>
 		public int CottonDemand
 		{
@@ -140,7 +141,7 @@ namespace BrassInternals
 				if (value != cottonDemand)
 				{
 					int difference = value - cottonDemand;
-					cottonDemand = value;
+					cottonDemand = Math.Min(cottonDemandTrack.Length - 1, Math.Max(0, value));
 					GameStateEvents.OnCottonDemandChanged(difference);
 				}
 			}
