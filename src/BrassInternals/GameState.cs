@@ -138,12 +138,10 @@ namespace BrassInternals
 			get { return cottonDemand; }
 			set
 			{
-				if (value != cottonDemand)
-				{
-					int difference = value - cottonDemand;
-					cottonDemand = Math.Min(cottonDemandTrack.Length - 1, Math.Max(0, value));
-					GameStateEvents.OnCottonDemandChanged(difference);
-				}
+				// Raised on every draw, a tile of 0 included: it tells that cotton went to the distant market.
+				int difference = value - cottonDemand;
+				cottonDemand = Math.Min(cottonDemandTrack.Length - 1, Math.Max(0, value));
+				GameStateEvents.OnCottonDemandChanged(difference);
 			}
 		}
 
