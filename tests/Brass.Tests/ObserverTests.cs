@@ -1,0 +1,49 @@
+using System.Linq;
+using BrassInternals;
+using BrassUnity;
+using Xunit;
+using static Brass.Tests.Board;
+
+namespace Brass.Tests
+{
+	public class ObserverTests
+	{
+		[Fact]
+		public void ChecklistTextNamesEachActionKind()
+		{
+			Player p = NewGame();
+			Card card = Give(p, "Manchester");
+			BuildAction build = new BuildAction(card, p, p.cottonMills.Peek(), Slot("Manchester", 2), null, null);
+			build.Execute();
+			Player q = GameLogic.CurrentPlayer();
+			TakeLoanAction loan = new TakeLoanAction(q.hand[0], q, 20);
+			loan.Execute();
+			Player r = GameLogic.CurrentPlayer();
+			BuildLinkAction link = new BuildLinkAction(r.hand[0], r, R("Manchester"), R("Bolton"), null);
+
+			Assert.Equal("REPLAY_BUILD_CHECKLIST_TEXT", ActionToTextConverter.GetActionTextForChecklist(build));
+			Assert.Equal("REPLAY_LOAN_CHECKLIST_TEXT", ActionToTextConverter.GetActionTextForChecklist(loan));
+			Assert.Equal("REPLAY_CONNECT_CHECKLIST_TEXT", ActionToTextConverter.GetActionTextForChecklist(link));
+			Assert.Equal(2, GameLogic.GroupActions(GameLogic.GetActionsForGameTurn(0)).Count);
+		}
+
+		[Fact]
+		public void LocalPlayersLoanAdvancesTheLoanAchievements()
+		{
+			Player p = NewGame();
+			GameLogic.TypeOfGame = GameLogic.GameType.LOCAL_GAME;
+			AchievementController achievements = new AchievementController();
+			achievements.Register();
+			try
+			{
+				new TakeLoanAction(p.hand[0], p, 10).Execute();
+			}
+			finally
+			{
+				achievements.Unregister();
+			}
+
+			Assert.Equal(100f / 25, World.Instance.NativePlatform.GetAchievementPercentage("TAKE_LOANS_25"), 3);
+		}
+	}
+}
