@@ -2,11 +2,13 @@
 // runs frames, and hands typed input to the scene until "quit" or the end of the input:
 //   click PATH         fires the tk2dUIItem events of the object at PATH (a tap on a button)
 //   send PATH METHOD   calls METHOD on that object's behaviours (what a button wired in a scene does)
+//   type PATH TEXT     puts TEXT (one word) into the tk2dUITextInput at PATH (what typing on the keyboard does)
 //   text PATH          prints that object's tk2dTextMesh text
 //   wait SECONDS       runs frames for that much game time
 //   quit
 using System;
 using System.Collections.Generic;
+using System.Reflection;
 using BrassUnity;
 using UnityEngine;
 
@@ -15,13 +17,27 @@ public static class Program
 	/// <summary>
 	/// The root objects of each scene, with the scripts a scene file would put on them.
 	/// </summary>
-	private static readonly Dictionary<string, System.Action> Scenes = new Dictionary<string, System.Action>
+	public static readonly Dictionary<string, System.Action> Scenes = new Dictionary<string, System.Action>
 	{
 		{ "MainMenuScene", () =>
 			{
 				GameObject.Find("00_Scene").AddComponent<MainMenuSceneController>();
 				GameObject.Find("00_Scene/KeyboardInputManager").AddComponent<KeyboardInputManager>();
 				GameObject.Find("LoadingScreen").AddComponent<LoadingScreenComponent>();
+				GameObject prefabs = GameObject.Find("Prefabs");
+				prefabs.SetActive(false);
+				GameObject onlineGameList = GameObject.Find("Prefabs/OnlineGameList");
+				onlineGameList.AddComponent<OnlineGameListController>();
+				Wire(onlineGameList.transform.Find("GameList").gameObject.AddComponent<ScrollableAreaComponent>());
+				GameObject ui = GameObject.Find("01_UI");
+				ui.SetActive(false);
+				ui.AddComponent<MainMenuView>();
+				GameObject.Find("01_UI/02. Level/OnlineGameView").AddComponent<OnlineGameView>().OnlineGameListPrefab = onlineGameList;
+				GameObject.Find("01_UI/03. Level/JoinOnlineGameView").AddComponent<JoinOnlineGameView>().OnlineGameListPrefab = onlineGameList;
+				Wire(GameObject.Find("01_UI/02. Level/SettingsView").AddComponent<SettingsView>());
+				Wire(GameObject.Find("01_UI/02. Level/CreditsView").AddComponent<CreditsView>());
+				Wire(GameObject.Find("01_UI/02. Level/RulebookView").AddComponent<RulebookView>());
+				ui.SetActive(true);
 			}
 		},
 		{ "GameScene", () =>
@@ -31,6 +47,39 @@ public static class Program
 			}
 		},
 	};
+
+	/// <summary>
+	/// Sets what a scene file sets in the Inspector: each empty serialized reference points at the child of that name
+	/// (whose own references are set the same way).
+	/// </summary>
+	private static void Wire(Component component)
+	{
+		if (component == null)
+		{
+			return;
+		}
+		foreach (FieldInfo field in component.GetType().GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+		{
+			if (!(field.IsPublic || field.IsDefined(typeof(SerializeField), false)) || field.GetValue(component) != null)
+			{
+				continue;
+			}
+			Transform child = component.transform.Find(field.Name);
+			if (typeof(MonoBehaviour).IsAssignableFrom(field.FieldType))
+			{
+				field.SetValue(component, child.GetComponent(field.FieldType));
+				Wire((Component)field.GetValue(component));
+			}
+			else if (field.FieldType == typeof(GameObject))
+			{
+				field.SetValue(component, child.gameObject);
+			}
+			else if (field.FieldType == typeof(GameObject[]))
+			{
+				field.SetValue(component, new GameObject[0]);
+			}
+		}
+	}
 
 	public static int Main()
 	{
@@ -53,6 +102,10 @@ public static class Program
 					case "send":
 						int split = words[1].LastIndexOf(' ');
 						GameObject.Find(words[1].Substring(0, split)).SendMessage(words[1].Substring(split + 1), null, SendMessageOptions.RequireReceiver);
+						break;
+					case "type":
+						int space = words[1].LastIndexOf(' ');
+						GameObject.Find(words[1].Substring(0, space)).GetComponent<tk2dUITextInput>().Text = words[1].Substring(space + 1);
 						break;
 					case "text":
 						Console.WriteLine(GameObject.Find(words[1]).GetComponent<tk2dTextMesh>().text);

@@ -24,6 +24,7 @@ namespace BrassUnity
 
 		public void RetriveDevicePushId()
 		{
+			NativePlatformSettings.DidAskUserToAcceptPush = true;
 		}
 
 		public void ShowLeaderboards()
@@ -34,6 +35,7 @@ namespace BrassUnity
 		public void ShowRatePopup()
 		{
 			Log.Debug("NativePlatform: rating prompt");
+			NativePlatformSettings.DidRateOrDeclineToRateTheApp = true;
 		}
 
 		public void SubmitScore(string leaderboardId, int score)

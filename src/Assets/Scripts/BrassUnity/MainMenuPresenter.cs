@@ -228,7 +228,7 @@ namespace BrassUnity {
 				{
 					Backend.GetGame(onlineGame.Id,(getGameStatusCode,game)=>{
 						if(getGameStatusCode.Equals(HttpStatusCode.OK)){
-							if(game.NumberOfPlayers == game.Players.Length) {
+							if((int)game.NumberOfPlayers == game.Players.Length) {
 								BrassNetworkPlayer[] shuffledPlayers = GameSaveManager.ShufflePlayersBasedOnInitialSeed(game.Seed, game.Players);
 								Backend.StartGame(game.Id, shuffledPlayers, OnlineGameEraType.ERA_CHANNEL, (uint)GameLogic.GetTotalNumberOfTurns(game.Players.Length) - 1, (startGameStatusCode) =>
 								{

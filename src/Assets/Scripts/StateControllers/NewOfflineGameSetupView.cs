@@ -254,7 +254,7 @@ namespace BrassUnity
                 sprite.gameObject.GetComponentInParent<Collider>().enabled = true;
                 foreach (ButtonDisableComponent button in sprite.gameObject.transform.parent.parent.GetComponentsInChildren<ButtonDisableComponent>())
                 {
-                    button.EnableButton(isHoverEnabled: true);
+                    button.EnableButton(true);
                 }
             }
         }

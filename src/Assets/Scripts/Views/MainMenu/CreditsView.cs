@@ -9,6 +9,7 @@ namespace BrassUnity
 		private ScrollableAreaComponent ScrollableAreaComponent;
 
 		MainMenuView MainMenuView;
+		KeyboardInputManager GlobalMenusController { get { return KeyboardInputManager; } }
 
 		private const float speed = 0.02f;
 		private bool autoscroll = false;

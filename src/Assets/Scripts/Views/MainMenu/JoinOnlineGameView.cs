@@ -8,6 +8,7 @@ namespace BrassUnity
 	{
 		public GameObject OnlineGameListPrefab;
 		MainMenuView MainMenuView;
+		KeyboardInputManager GlobalMenusController { get { return KeyboardInputManager; } }
 
 		private GameObject OnlinePlayerGamesListPlaceholder;
 		private OnlineGameListController OnlineGameListController;

@@ -20,6 +20,7 @@ namespace BrassUnity
 		private OnlineGameListController OnlineGameListController;
 
 		private MainMenuView MainMenuView;
+		private KeyboardInputManager Input { get { return KeyboardInputManager; } }
 
 		private Vector3 defaultStartLocation = new Vector3(-300f, 0f, 0f);
 

@@ -41,6 +41,7 @@ namespace BrassUnity
 		ScrollbarFader ScrollbarFader;
 
 		MainMenuView MainMenuView;
+		KeyboardInputManager Input { get { return KeyboardInputManager; } }
 		float PositionY;
 		Bounds TextBounds;
 		float Offset = -50f;

@@ -29,7 +29,7 @@ namespace BrassUnity
 		private bool showBackToMenuButton;
 
 		MainMenuView MainMenuView;
-		GameplayView GameplayView;
+		GameObject GameplayView;
 
 		[SerializeField]
 		private Vector3 defaultStartLocation = new Vector3(-300f, -290f, 0f);
@@ -147,10 +147,10 @@ namespace BrassUnity
 		{
 			if (showBackToMenuButton)
 			{
-				GameplayView = GameObject.Find("02_UI").GetComponent<GameplayView>();
+				GameplayView = GameObject.Find("02_UI");
 				CloseClicked += () =>
 				{
-					GameplayView.MenuCloseClickHandler();
+					GameplayView.SendMessage("MenuCloseClickHandler", null, SendMessageOptions.RequireReceiver);
 				};
 			}
 			else

@@ -3,6 +3,7 @@ using Holoville.HOTween;
 using System;
 using System.Collections.Generic;
 using UnityEngine;
+using Action = System.Action;
 
 namespace BrassUnity
 {
