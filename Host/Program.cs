@@ -31,7 +31,11 @@ public static class Program
 				Wire(onlineGameList.transform.Find("GameList").gameObject.AddComponent<ScrollableAreaComponent>());
 				GameObject ui = GameObject.Find("01_UI");
 				ui.SetActive(false);
-				ui.AddComponent<MainMenuView>();
+				MainMenuView menu = ui.AddComponent<MainMenuView>();
+				GameObject resume = GameObject.Find("01_UI/02. Level/OfflineGameView/Popup/Buttons/ContinueGameButton");
+				resume.AddComponent<BoxCollider>();
+				resume.AddComponent<ButtonDisableComponent>();
+				resume.GetComponent<tk2dUIItem>().OnClick += menu.OnResumeOfflineGameClicked;
 				GameObject.Find("01_UI/02. Level/OnlineGameView").AddComponent<OnlineGameView>().OnlineGameListPrefab = onlineGameList;
 				GameObject.Find("01_UI/03. Level/JoinOnlineGameView").AddComponent<JoinOnlineGameView>().OnlineGameListPrefab = onlineGameList;
 				Wire(GameObject.Find("01_UI/02. Level/SettingsView").AddComponent<SettingsView>());
