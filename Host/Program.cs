@@ -21,9 +21,9 @@ public static class Program
 	{
 		{ "MainMenuScene", () =>
 			{
-				GameObject.Find("00_Scene").AddComponent<MainMenuSceneController>();
 				GameObject.Find("00_Scene/KeyboardInputManager").AddComponent<KeyboardInputManager>();
-				GameObject.Find("LoadingScreen").AddComponent<LoadingScreenComponent>();
+				GameObject.Find("00_Scene/LoadingScreen").AddComponent<LoadingScreenComponent>();
+				GameObject.Find("00_Scene").AddComponent<MainMenuSceneController>();
 				GameObject prefabs = GameObject.Find("Prefabs");
 				prefabs.SetActive(false);
 				GameObject onlineGameList = GameObject.Find("Prefabs/OnlineGameList");
