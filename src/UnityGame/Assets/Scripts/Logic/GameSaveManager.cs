@@ -19,11 +19,11 @@ namespace BrassInternals
 			// 2. Create a new game.
 			new GameState.GameFactory(new System.Random().Next(), shuffledPlayers).CreateGame();
 
-			// 3. Save initial state of the game.
-			SaveGame();
-
-			// 4. Set the type of the current game.
+			// 3. Set the type of the current game.
 			GameLogic.TypeOfGame = GameLogic.GameType.LOCAL_GAME;
+
+			// 4. Save initial state of the game.
+			SaveGame();
 		}
 
 		/// <summary>
