@@ -130,19 +130,18 @@ namespace BrassInternals
 		}
 
 		/// <summary>
-		/// The position on the distant market's demand track.
+		/// The position on the distant market's demand track, 0 (no demand) to its top; the event tells
+		/// the change asked for (the tile drawn), even where the marker stops at 0.
 		/// </summary>
 		public int CottonDemand
 		{
 			get { return cottonDemand; }
 			set
 			{
-				if (value != cottonDemand)
-				{
-					int difference = value - cottonDemand;
-					cottonDemand = value;
-					GameStateEvents.OnCottonDemandChanged(difference);
-				}
+				// Raised on every draw, a tile of 0 included: it tells that cotton went to the distant market.
+				int difference = value - cottonDemand;
+				cottonDemand = Math.Min(cottonDemandTrack.Length - 1, Math.Max(0, value));
+				GameStateEvents.OnCottonDemandChanged(difference);
 			}
 		}
 
