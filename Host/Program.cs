@@ -48,6 +48,16 @@ public static class Program
 			{
 				GameObject.Find("00_Scene/GameSceneController").AddComponent<GameSceneController>();
 				GameObject.Find("00_Scene/KeyboardInputManager").AddComponent<KeyboardInputManager>();
+				// The distant-market draw shows a covered button for each of the 12 distant-market tiles.
+				GameObject lottery = GameObject.Find("SellCottonToDistantMarketLoteryPopup");
+				lottery.SetActive(false);
+				GameObject[] lotteryButtons = new GameObject[12];
+				for (int i = 0; i < lotteryButtons.Length; i++)
+				{
+					lotteryButtons[i] = GameObject.Find("SellCottonToDistantMarketLoteryPopup/Popup/LotteryButton" + i);
+				}
+				lottery.AddComponent<SellCottonToDistantMarketLoteryPopup>().lotteryButtons = lotteryButtons;
+				lottery.SetActive(true);
 				GameObject.Find("02_UI").AddComponent<GameplayView>();
 				GameObject.Find("02_UI").AddComponent<AnimationController>();
 				GameObject.Find("LoadingScreen").AddComponent<LoadingScreenComponent>();
