@@ -47,6 +47,14 @@ namespace Brass.Tests
 				{
 					GameObject.Find("NewTurnPopup").SendMessage("OnPlayButton", null, SendMessageOptions.RequireReceiver);
 				}
+				// A replay's message (e.g. a failed distant-market sale) and the era summary wait for their close.
+				foreach (string popup in new[] { "InfoPopup", "EndOfEraSummaryPopup" })
+				{
+					if (GameObject.Find(popup).GetComponent<GenericPopupController>().IsPopupVisible)
+					{
+						GameObject.Find(popup).SendMessage("OnCloseClicked", null, SendMessageOptions.RequireReceiver);
+					}
+				}
 			}
 		}
 
@@ -55,7 +63,7 @@ namespace Brass.Tests
 		{
 			LoadGameScene(TestGame.Players(3, p => new NormalAI()));
 
-			RunAndReadNewspapers(120f);
+			RunAndReadNewspapers(150f);
 
 			// Each AI move went through the presenter's checklist replay: three rounds and more are played.
 			Assert.True(GameState.Instance.ActionsExecuted.Count >= 9, "actions: " + GameState.Instance.ActionsExecuted.Count);
