@@ -32,6 +32,7 @@ namespace Brass.Tests
 		{
 			Player p = NewGame();
 			GameLogic.TypeOfGame = GameLogic.GameType.LOCAL_GAME;
+			float before = World.Instance.NativePlatform.GetAchievementPercentage("TAKE_LOANS_25");
 			AchievementController achievements = new AchievementController();
 			achievements.Register();
 			try
@@ -43,7 +44,8 @@ namespace Brass.Tests
 				achievements.Unregister();
 			}
 
-			Assert.Equal(100f / 25, World.Instance.NativePlatform.GetAchievementPercentage("TAKE_LOANS_25"), 3);
+			// One loan of the 25: one step of 4%.
+			Assert.Equal(before + 100f / 25, World.Instance.NativePlatform.GetAchievementPercentage("TAKE_LOANS_25"), 3);
 		}
 	}
 }
