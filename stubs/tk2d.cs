@@ -343,22 +343,8 @@ public class tk2dUIToggleButton : tk2dUIBaseItemControl
 	}
 }
 
-public class tk2dUIToggleControl : tk2dUIBaseItemControl
+public class tk2dUIToggleControl : tk2dUIToggleButton
 {
-	[SerializeField]
-	private bool isOn;
-
-	public bool IsOn
-	{
-		get { return isOn; }
-		set { isOn = value; }
-	}
-
-	internal override void Attached()
-	{
-		base.Attached();
-		uiItem.OnClick += () => IsOn = !IsOn;
-	}
 }
 
 public class tk2dUIProgressBar : MonoBehaviour
