@@ -4,6 +4,7 @@
 //   send PATH METHOD   calls METHOD on that object's behaviours (what a button wired in a scene does)
 //   type PATH TEXT     puts TEXT (one word) into the tk2dUITextInput at PATH (what typing on the keyboard does)
 //   text PATH          prints that object's tk2dTextMesh text
+//   ls PATH            prints the names of that object's children (e.g. the cards in hand, the board's slots)
 //   wait SECONDS       runs frames for that much game time
 //   quit
 using System;
@@ -59,6 +60,13 @@ public static class Program
 				lottery.AddComponent<SellCottonToDistantMarketLoteryPopup>().lotteryButtons = lotteryButtons;
 				lottery.SetActive(true);
 				GameObject.Find("02_UI").AddComponent<GameplayView>();
+				// The money track prefab (a scrollable track) that the loan popup and the game report show from Start.
+				GameObject.Find("Prefabs").SetActive(false);
+				GameObject moneyTrack = GameObject.Find("Prefabs/MoneyTrack");
+				moneyTrack.AddComponent<MoneyTrackController>();
+				Wire(moneyTrack.AddComponent<ScrollableAreaComponent>());
+				GameObject.Find("LoanPopup").GetComponent<LoanPopupController>().MoneyTrackPrefab = moneyTrack;
+				GameObject.Find("GameReportPopup").GetComponent<GameReportPopupController>().MoneyTrackPrefab = moneyTrack;
 				GameObject.Find("02_UI").AddComponent<AnimationController>();
 				GameObject.Find("LoadingScreen").AddComponent<LoadingScreenComponent>();
 			}
@@ -127,6 +135,12 @@ public static class Program
 					case "text":
 						Console.WriteLine(GameObject.Find(words[1]).GetComponent<tk2dTextMesh>().text);
 						break;
+					case "ls":
+						foreach (Transform child in GameObject.Find(words[1]).transform)
+						{
+							Console.WriteLine(child.name);
+						}
+						continue;
 					case "wait":
 						Engine.RunFor(float.Parse(args[0], System.Globalization.CultureInfo.InvariantCulture));
 						continue;

@@ -17,14 +17,14 @@ namespace Brass.Tests
 			ClearScene();
 		}
 
-		private static void ClearScene()
+		internal static void ClearScene()
 		{
 			Engine.SceneLoader = name => { };
 			Application.LoadLevel("Empty");
 			Engine.RunFrame();
 		}
 
-		private static GameplayView LoadGameScene(Player[] players)
+		internal static GameplayView LoadGameScene(Player[] players)
 		{
 			ClearScene();
 			TestGame.Boot();
@@ -38,7 +38,7 @@ namespace Brass.Tests
 		}
 
 		// Taps the newspaper's Play (or, for a turn replay, Show) button once it is up.
-		private static void RunAndReadNewspapers(float seconds)
+		internal static void RunAndReadNewspapers(float seconds)
 		{
 			for (float t = 0; t < seconds; t += 1f)
 			{
