@@ -59,7 +59,8 @@ public static class Program
 				}
 				lottery.AddComponent<SellCottonToDistantMarketLoteryPopup>().lotteryButtons = lotteryButtons;
 				lottery.SetActive(true);
-				GameObject.Find("02_UI").AddComponent<GameplayView>();
+				GameplayView view = GameObject.Find("02_UI").AddComponent<GameplayView>();
+				GameObject.Find("GameReportPopup/Popup/StatisticsButton").GetComponent<tk2dUIItem>().OnClickUIItem += view.ShowStatisticsButtonClicked;
 				// The money track prefab (a scrollable track) that the loan popup and the game report show from Start.
 				GameObject.Find("Prefabs").SetActive(false);
 				GameObject moneyTrack = GameObject.Find("Prefabs/MoneyTrack");

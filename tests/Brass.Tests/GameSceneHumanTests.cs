@@ -54,6 +54,8 @@ namespace Brass.Tests
 			Engine.RunFor(5f);
 		}
 
+		private static void SetCash(Player player, int cash) { typeof(Player).GetProperty("Cash").SetValue(player, cash); }
+
 		private static T Last<T>() where T : Action
 		{
 			return Assert.IsType<T>(GameState.Instance.ActionsExecuted.Last());
@@ -66,8 +68,8 @@ namespace Brass.Tests
 			Card card = null;
 			Player player = StartTurn(p =>
 			{
-				slot = GameLogic.GetValidBuildingSlotsForBuildAction().First(s => s.ValidBuildings.Length == 1 && s.ValidBuildings[0] == typeof(CottonMill));
-				card = Give(p, slot.GetRegion().Name);
+				slot = R("Stockport").Slots.First(s => s.ValidBuildings.Length == 1 && s.ValidBuildings[0] == typeof(CottonMill));
+				card = Give(p, "Stockport");
 			});
 
 			Tap("Actions/Build");
@@ -81,6 +83,80 @@ namespace Brass.Tests
 			Assert.Equal(30 - 12, player.Cash);
 			Assert.DoesNotContain(card, player.hand);
 			Last<BuildAction>();
+		}
+
+		[Fact]
+		public void PassDiscardingACard()
+		{
+			Player player = StartTurn();
+			Card card = player.hand[0];
+
+			Tap("Actions/Pass");
+			TapCard(card);
+			Confirm();
+
+			Assert.DoesNotContain(card, player.hand);
+			Last<PassAction>();
+			Assert.NotSame(player, GameLogic.CurrentPlayer());
+		}
+
+		[Fact]
+		public void BuildWithNoMoneyShowsTheReason()
+		{
+			Player player = StartTurn(p => SetCash(p, 0));
+
+			Tap("Actions/Build");
+
+			Assert.True(GameObject.Find("InfoPopup").GetComponent<InfoPopupController>().IsPopupVisible);
+			Assert.Equal("BUILD_ACTION_NOT_POSSIBLE_TITLE", GameObject.Find("InfoPopup/Popup/Title").GetComponent<tk2dTextMesh>().text);
+			Assert.Contains(GameObject.Find("InfoPopup/Popup/ItemList").GetComponentsInChildren<tk2dTextMesh>(), t => t.text == "BUILD_NOT_POSSIBLE_REASON_NO_MONEY");
+			Assert.False(GameObject.Find("Checklist").activeSelf);
+		}
+
+		[Fact]
+		public void BankruptPlayerSellsABuildingAtTurnStart()
+		{
+			CottonMill mill = null;
+			Player bankrupt = null;
+			Player player = StartTurn(p =>
+			{
+				bankrupt = Next(p);
+				SetCash(bankrupt, -5);
+				mill = Place(bankrupt.cottonMills.Pop(), "Bolton", 0);
+			});
+			Tap("Actions/Pass");
+			TapCard(player.hand[0]);
+			Confirm();
+			GameSceneTests.RunAndReadNewspapers(3f);
+			Assert.Same(bankrupt, GameLogic.CurrentPlayer());
+			Assert.Equal(typeof(BankrupcySellBuildingAction), GameState.Instance.ComplexActionInProgress);
+
+			TapSlot(mill.GetBuildingSlot());
+			TapSelection();
+			Engine.RunFor(5f);
+
+			Assert.Null(mill.GetBuildingSlot().Building);
+			Assert.Equal(1, bankrupt.Cash);
+			Last<BankrupcySellBuildingAction>();
+		}
+
+		[Fact]
+		public void ReportMarketsCardsAndIndustriesOpen()
+		{
+			GameplayView view = GameSceneTests.LoadGameScene(TestGame.Players(3));
+			GameSceneTests.RunAndReadNewspapers(5f);
+
+			Send("02_UI", "GameReportClickHandler");
+			Assert.True(GameObject.Find("GameReportPopup").GetComponent<GameReportPopupController>().IsGameReportPopupVisible);
+			Send("02_UI", "GameReportClickHandler");
+			Send("02_UI", "CoalClickHandler");
+			Assert.True(GameObject.Find("Markets").GetComponent<MarketsController>().IsMarketsVisible);
+			Send("02_UI", "CoalClickHandler");
+			Send("02_UI", "CardsClickHandler");
+			Assert.True(GameObject.Find("Cards").GetComponent<CardsController>().IsCardsVisible);
+			Send("02_UI", "CardsClickHandler");
+			Send("02_UI", "IndustriesClickHandler");
+			Assert.True(GameObject.Find("IndustriesSummary").GetComponent<IndustriesSummaryController>().IsIndustriesSummaryVisible);
 		}
 	}
 }
