@@ -418,6 +418,8 @@ namespace BrassInternals
 			XmlSerializer cardSerializer = new XmlSerializer(typeof(Card));
 			XmlSerializer dmCardSerializer = new XmlSerializer(typeof(DistantMarketCard));
 			GameState s = new GameState();
+			// The game read is a new game: the observers of the one before (a scene still up) hear nothing of its loading.
+			GameStateEvents.RemoveAllDelegates();
 
 			using (XmlReader r = XmlReader.Create(file, new XmlReaderSettings { IgnoreWhitespace = true, IgnoreComments = true }))
 			{

@@ -72,7 +72,7 @@ namespace Brass.Tests
 				card = Give(p, "Stockport");
 			});
 
-			Tap("Actions/Build");
+			Tap("Actions/01. ActionBuildIndustry");
 			TapSlot(slot);
 			TapSelection();
 			TapCard(card);
@@ -91,7 +91,7 @@ namespace Brass.Tests
 			Player player = StartTurn();
 			Card card = player.hand[0];
 
-			Tap("Actions/Pass");
+			Tap("Actions/06. ActionPass");
 			TapCard(card);
 			Confirm();
 
@@ -105,7 +105,7 @@ namespace Brass.Tests
 		{
 			Player player = StartTurn(p => SetCash(p, 0));
 
-			Tap("Actions/Build");
+			Tap("Actions/01. ActionBuildIndustry");
 
 			Assert.True(GameObject.Find("InfoPopup").GetComponent<InfoPopupController>().IsPopupVisible);
 			Assert.Equal("BUILD_ACTION_NOT_POSSIBLE_TITLE", GameObject.Find("InfoPopup/Popup/Title").GetComponent<tk2dTextMesh>().text);
@@ -124,7 +124,7 @@ namespace Brass.Tests
 				SetCash(bankrupt, -5);
 				mill = Place(bankrupt.cottonMills.Pop(), "Bolton", 0);
 			});
-			Tap("Actions/Pass");
+			Tap("Actions/06. ActionPass");
 			TapCard(player.hand[0]);
 			Confirm();
 			GameSceneTests.RunAndReadNewspapers(3f);

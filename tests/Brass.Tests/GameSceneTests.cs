@@ -79,7 +79,7 @@ namespace Brass.Tests
 			int money = player.Cash, hand = player.hand.Count;
 
 			// Loan, then Cancel: nothing changes.
-			Assert.True(GameObject.Find("Actions/Loan").GetComponent<tk2dUIItem>().SimulateClick());
+			Assert.True(GameObject.Find("Actions/05. ActionTakeLoan").GetComponent<tk2dUIItem>().SimulateClick());
 			Engine.RunFor(3f);
 			Assert.True(GameObject.Find("Checklist").activeSelf);
 			GameObject.Find("Checklist/CancelButton").GetComponent<tk2dUIItem>().SimulateClick();
@@ -89,7 +89,7 @@ namespace Brass.Tests
 			Assert.Empty(GameState.Instance.ActionsExecuted);
 
 			// Loan: discard a card, choose 10, confirm.
-			Assert.True(GameObject.Find("Actions/Loan").GetComponent<tk2dUIItem>().SimulateClick());
+			Assert.True(GameObject.Find("Actions/05. ActionTakeLoan").GetComponent<tk2dUIItem>().SimulateClick());
 			Engine.RunFor(3f);
 			Card discarded = player.hand[0];
 			view.CardClickedHandler(GameObject.Find(discarded.UnityID));

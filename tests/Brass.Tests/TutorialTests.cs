@@ -7,19 +7,100 @@ using BrassUnity;
 using Stateless;
 using UnityEngine;
 using Xunit;
+using Xunit.Abstractions;
 
 namespace Brass.Tests
 {
 	/// <summary>
-	/// Each chapter from GameSaveManager.StartTutorialGame into the game scene, then its TutorialPresenter (the one
-	/// GameplayPresenter starts, on the real GameplayView and TutorialView) driven by the events its steps wait for.
+	/// Each chapter from Help &amp; Tutorial into the game scene, then through the real game (the TutorialPresenter that
+	/// GameplayPresenter starts, real actions, AI turns) on the input its popups ask for, given as the Host gives it.
 	/// </summary>
-	public class TutorialTests
+	public class TutorialTests : IDisposable
 	{
-		private const string Next = "TutorialAdvanced";
+		private readonly ITestOutputHelper output;
+
+		public TutorialTests(ITestOutputHelper output)
+		{
+			this.output = output;
+		}
+
+		public void Dispose()
+		{
+			GameSceneTests.ClearScene();
+		}
+
+		// The Host's lines: "next" is the popup's Next button (TutorialAdvanceButton: AdvanceTutorial on 02_UI);
+		// "=STATE" checks the chapter's step.
+		public static TheoryData<int, string[]> Chapters = new TheoryData<int, string[]>
+		{
+			{ 1, new[] { "=C01S01", "next", "next", "next", "next", "next", "=C01S06",
+				"send 02_UI StartNextTutorial", "wait 3", "=C02S01" } },
+			{ 5, new[] { "=C05S01", "next", "next", "=C05S03", "click Actions/05. ActionTakeLoan", "=C05S04",
+				"send Cards/CardsContainer/RegionCard_Fleetwood_Instance0 OnCardClicked", "=C05S05", "send LoanPopup OnTakeLoan30", "=C05S06",
+				"send LoanPopup OnConfirmClicked", "wait 5", "=C05S08",
+				"send 02_UI StartNextTutorial", "wait 3", "=C07S01" } },
+		};
 
 		[Theory]
-		[InlineData(0, "C01S06", new[] { "TutorialStarted", Next, Next, Next, Next, Next }, new string[0])]
+		[MemberData(nameof(Chapters))]
+		public void ChapterRunsThroughTheGame(int chapter, string[] input)
+		{
+			GameSceneTests.ClearScene();
+			TestGame.Boot();
+			Engine.SceneLoader = name => Program.Scenes[name]();
+			Application.LoadLevel("MainMenuScene");
+			Engine.RunFor(5f);
+			Do("send 01_UI OnHelpAndTutorialClicked");
+			Do("send 01_UI OnPlayTutorialChapter0" + chapter + "Clicked");
+			Engine.RunFor(3f);
+			Assert.Equal(GameLogic.GameType.TUTORIAL_CHAPTER_01 + (chapter - 1), GameLogic.TypeOfGame);
+			foreach (string line in input)
+			{
+				Do(line);
+			}
+		}
+
+		private void Do(string line)
+		{
+			output.WriteLine(line + "   [" + (UnityEngine.Object.FindObjectsOfType(typeof(GameplayView)).Length == 0 ? "-" : State()) + "]");
+			string[] words = line.Split(' ', 2);
+			switch (words[0])
+			{
+				case "next":
+					Do("send 02_UI AdvanceTutorial");
+					return;
+				case "click":
+					Assert.True(GameObject.Find(words[1]).GetComponent<tk2dUIItem>().SimulateClick(), line);
+					break;
+				case "send":
+					int split = words[1].LastIndexOf(' ');
+					GameObject.Find(words[1].Substring(0, split)).SendMessage(words[1].Substring(split + 1), null, SendMessageOptions.RequireReceiver);
+					break;
+				case "ls":
+					foreach (Transform child in GameObject.Find(words[1]).transform) output.WriteLine("  " + child.name);
+					return;
+				case "wait":
+					Engine.RunFor(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
+					return;
+				default:
+					Assert.Equal(line.Substring(1), State());
+					return;
+			}
+			Engine.RunFor(3f);
+		}
+
+		// The step of the chapter the game's own TutorialPresenter is at.
+		private static string State()
+		{
+			object tutorial = Field(GameObject.Find("02_UI").GetComponent<GameplayView>().Presenter, "TutorialPresenter");
+			return ((StateMachine<TutorialState, TutorialTrigger>)Field(tutorial, "tutorialStateMachine")).State.ToString();
+		}
+
+		private const string Next = "TutorialAdvanced";
+
+		// WORKAROUND for the chapters that do not run through the game yet: the game's own TutorialPresenter is made inert and a
+		// fresh one is driven by the triggers its steps wait for.
+		[Theory]
 		[InlineData(1, "C02S32", new[] { "TutorialStarted", Next, Next, Next, Next, Next, Next, Next,
 			"BuildMenuOpened", "BuildingLocationSelected", "BuildingSpotSelected", "CardDiscarded", "ActionConfirmed", "NewTurnDetected",
 			Next, "NewTurnDetected", Next, Next, "NewTurnPopupClosed", Next, Next, Next,
@@ -35,15 +116,13 @@ namespace Brass.Tests
 			"SellCottonDestinationLocationSelected", "SellCottonDestinationSelected", "ComplexActionPopupAnimationCompleted",
 			"SellCottonActionStarted", "SellCottonSourceLocationSelected", "SellCottonSourceSelected", "SellCottonDestinationLocationSelected",
 			"SellCottonDestinationSelected", "ActionConfirmed", "PostActionAnimationEnded" }, new string[0])]
-		[InlineData(4, "C05S08", new[] { "TutorialStarted", Next, Next, "TakeLoanActionStarted", "CardDiscarded", "LoanAmountSelected",
-			"ActionConfirmed", "PostActionAnimationEnded" }, new string[0])]
 		[InlineData(5, "C06S11", new[] { "EndOfEraStarted", Next, Next, Next, "EndOfEraSummaryClosed", Next,
 			"EndOfEraRetireConnectionsCompleted", Next, "EndOfEraScoreForBuildingsCompleted", Next, "EndOfEraCompleted" },
 			new[] { "EndOfEraStarted", "EndOfEraSummaryClosed", "EndOfEraRetireConnectionsCompleted", "EndOfEraScoreForBuildingsCompleted" })]
 		[InlineData(6, "C07S12", new[] { "TutorialStarted", Next, Next, Next, "BuildMenuOpened", "BuildingLocationSelected",
 			"BuildingSpotSelected", "CardDiscarded", "CoalTransported", "FlippingDetected", Next, "PostActionAnimationEnded" },
 			new[] { "ActionAnimationCompleted" })]
-		public void EachChapterRunsToItsLastStep(int chapter, string last, string[] events, string[] released)
+		public void WorkaroundChapterRunsToItsLastStep(int chapter, string last, string[] events, string[] released)
 		{
 			TestGame.Boot();
 			Engine.SceneLoader = name =>

@@ -10,7 +10,8 @@ namespace BrassUnity
     /// </summary>
     public class ActionsController : MonoBehaviour
     {
-        public static readonly string[] ActionButtonNames = { "Pass", "Loan", "Develop", "SellCotton", "Build", "Connect" };
+        // The scene's names, which the tutorial unblocks (Pass, unnamed there, follows them).
+        public static readonly string[] ActionButtonNames = { "06. ActionPass", "05. ActionTakeLoan", "04. ActionDevelop", "03. ActionShip", "01. ActionBuildIndustry", "02. ActionBuildConnection" };
 
         [SerializeField]
         private Vector3 hiddenOffset = new Vector3(0f, -200f, 0f);
@@ -45,7 +46,7 @@ namespace BrassUnity
                     }
                 };
             }
-            ConnectIcon = transform.Find("Connect/Icon").GetComponent<tk2dSprite>();
+            ConnectIcon = transform.Find("02. ActionBuildConnection/Icon").GetComponent<tk2dSprite>();
         }
 
         public void HideActions()
