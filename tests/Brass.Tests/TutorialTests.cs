@@ -39,6 +39,24 @@ namespace Brass.Tests
 				"send Cards/CardsContainer/RegionCard_Fleetwood_Instance0 OnCardClicked", "=C05S05", "send LoanPopup OnTakeLoan30", "=C05S06",
 				"send LoanPopup OnConfirmClicked", "wait 5", "=C05S08",
 				"send 02_UI StartNextTutorial", "wait 3", "=C07S01" } },
+			{ 2, new[] { "=C02S01", "next", "next", "next", "next", "next", "next", "next", "=C02S08", "click Actions/01. ActionBuildIndustry",
+				"=C02S09", "send IndustrySlots/Preston/BuildingSlot_Preston_CottonMill_Port_Instance0 OnIndustrySlotClicked",
+				"=C02S10", "click SelectionPopup/Popup/ItemList/CottonMill_Tech1_Red_Instance0", "=C02S11",
+				"send Cards/CardsContainer/RegionCard_Preston_Instance0 OnCardClicked", "=C02S12", "click Checklist/ConfirmButton", "=C02S14",
+				"next", "=C02S15", "send NewTurnPopup OnPlayButton", "wait 10", "=C02S15a", "next", "=C02S15b", "next",
+				"=C02S16", "wait 10", "send NewTurnPopup OnPlayButton", "=C02S17", "next", "next", "next", "=C02S20",
+				"click Actions/02. ActionBuildConnection", "=C02S21", "send Cards/CardsContainer/RegionCard_Blackburn_Instance0 OnCardClicked", "=C02S22",
+				"send Connections/Preston_Wigan OnConnectionClicked", "=C02S23", "click SelectionPopup/Popup/ItemList/BrassInternals.Region_BrassInternals.Region",
+				"=C02S24", "click Checklist/ConfirmButton", "wait 5", "=C02S26", "next", "=C02S27", "click Actions/01. ActionBuildIndustry", "=C02S28",
+				"send IndustrySlots/Wigan/BuildingSlot_Wigan_CoalMine_Instance0 OnIndustrySlotClicked", "=C02S29",
+				"click SelectionPopup/Popup/ItemList/CoalMine_Tech1_Red_Instance0", "=C02S30", "send Cards/CardsContainer/RegionCard_Wigan_Instance0 OnCardClicked", "=C02S31",
+				"click Checklist/ConfirmButton", "=C02S32", "send 02_UI StartNextTutorial", "wait 3", "=C03S01" } },
+			{ 7, new[] { "=C07S01", "next", "next", "next", "=C07S04", "click Actions/01. ActionBuildIndustry", "=C07S05",
+				"send IndustrySlots/Bolton/BuildingSlot_Bolton_IronWorks_Instance0 OnIndustrySlotClicked", "=C07S06", "click SelectionPopup/Popup/ItemList/IronWorks_Tech1_Red_Instance0",
+				"=C07S07", "send Cards/CardsContainer/RegionCard_Bolton_Instance0 OnCardClicked", "=C07S08", "send Markets OnCoalPrice05", "wait 5", "=C07S09",
+				"click Checklist/ConfirmButton", "wait 5", "=C07S10", "next", "wait 15", "=C07S12", "send 02_UI StartNextTutorial", "wait 3", "=C06S01" } },
+			{ 6, new[] { "=C06S01", "next", "next", "=C06S03", "next", "=C06S04", "send 02_UI GameReportClickHandler", "=C06S05", "next", "wait 5", "=C06S07", "next", "wait 5", "=C06S09",
+				"next", "wait 5", "=C06S10", "send 02_UI GameReportClickHandler", "=C06S11", "send 02_UI GoToTutorialMenu", "wait 5", "=HelpAndTutorialMenu" } },
 		};
 
 		[Theory]
@@ -62,13 +80,14 @@ namespace Brass.Tests
 
 		private void Do(string line)
 		{
-			output.WriteLine(line + "   [" + (UnityEngine.Object.FindObjectsOfType(typeof(GameplayView)).Length == 0 ? "-" : State()) + "]");
+			output.WriteLine(line + "   [" + State() + "]");
 			string[] words = line.Split(' ', 2);
 			switch (words[0])
 			{
 				case "next":
-					Do("send 02_UI AdvanceTutorial");
-					return;
+					line = "send 02_UI AdvanceTutorial";
+					words = line.Split(' ', 2);
+					goto case "send";
 				case "click":
 					Assert.True(GameObject.Find(words[1]).GetComponent<tk2dUIItem>().SimulateClick(), line);
 					break;
@@ -76,9 +95,6 @@ namespace Brass.Tests
 					int split = words[1].LastIndexOf(' ');
 					GameObject.Find(words[1].Substring(0, split)).SendMessage(words[1].Substring(split + 1), null, SendMessageOptions.RequireReceiver);
 					break;
-				case "ls":
-					foreach (Transform child in GameObject.Find(words[1]).transform) output.WriteLine("  " + child.name);
-					return;
 				case "wait":
 					Engine.RunFor(float.Parse(words[1], System.Globalization.CultureInfo.InvariantCulture));
 					return;
@@ -89,24 +105,23 @@ namespace Brass.Tests
 			Engine.RunFor(3f);
 		}
 
-		// The step of the chapter the game's own TutorialPresenter is at.
+		// The step of the chapter the game's own TutorialPresenter is at (in the main menu, the menu's state).
 		private static string State()
 		{
+			if (UnityEngine.Object.FindObjectsOfType(typeof(GameplayView)).Length == 0)
+			{
+				object menu = Field(GameObject.Find("01_UI").GetComponent<MainMenuView>(), "Presenter");
+				return ((StateMachine<MainMenuState, MainMenuTrigger>)Field(menu, "mainMenuStateMachine")).State.ToString();
+			}
 			object tutorial = Field(GameObject.Find("02_UI").GetComponent<GameplayView>().Presenter, "TutorialPresenter");
 			return ((StateMachine<TutorialState, TutorialTrigger>)Field(tutorial, "tutorialStateMachine")).State.ToString();
 		}
 
 		private const string Next = "TutorialAdvanced";
 
-		// WORKAROUND for the chapters that do not run through the game yet: the game's own TutorialPresenter is made inert and a
-		// fresh one is driven by the triggers its steps wait for.
+		// WORKAROUND for chapters 3 (develop) and 4 (sell cotton), which do not run through the game yet: the game's own
+		// TutorialPresenter is made inert and a fresh one is driven by the triggers its steps wait for.
 		[Theory]
-		[InlineData(1, "C02S32", new[] { "TutorialStarted", Next, Next, Next, Next, Next, Next, Next,
-			"BuildMenuOpened", "BuildingLocationSelected", "BuildingSpotSelected", "CardDiscarded", "ActionConfirmed", "NewTurnDetected",
-			Next, "NewTurnDetected", Next, Next, "NewTurnPopupClosed", Next, Next, Next,
-			"ConnectionMenuOpened", "CardDiscarded", "ConnectionLocationSelected", "ConnectionSpotSelected", "ActionConfirmed",
-			"PostActionAnimationEnded", Next, "BuildMenuOpened", "BuildingLocationSelected", "BuildingSpotSelected", "CardDiscarded",
-			"ActionConfirmed" }, new[] { "ActionEnded", "ActionEnded" })]
 		[InlineData(2, "C03S24", new[] { "TutorialStarted", Next, Next, Next, "BuildMenuOpened", "BuildingLocationSelected",
 			"BuildingSpotSelected", "CoalPopoversOpened", "CoalTransported", "ActionConfirmed", "PostActionAnimationEnded", Next, Next, Next, Next,
 			"DevelopmentActionStarted", "DevelopmentMenuOpened", "DevelopmentDetailsOpened", "IronPopoversOpened", "IronTransported",
@@ -116,12 +131,6 @@ namespace Brass.Tests
 			"SellCottonDestinationLocationSelected", "SellCottonDestinationSelected", "ComplexActionPopupAnimationCompleted",
 			"SellCottonActionStarted", "SellCottonSourceLocationSelected", "SellCottonSourceSelected", "SellCottonDestinationLocationSelected",
 			"SellCottonDestinationSelected", "ActionConfirmed", "PostActionAnimationEnded" }, new string[0])]
-		[InlineData(5, "C06S11", new[] { "EndOfEraStarted", Next, Next, Next, "EndOfEraSummaryClosed", Next,
-			"EndOfEraRetireConnectionsCompleted", Next, "EndOfEraScoreForBuildingsCompleted", Next, "EndOfEraCompleted" },
-			new[] { "EndOfEraStarted", "EndOfEraSummaryClosed", "EndOfEraRetireConnectionsCompleted", "EndOfEraScoreForBuildingsCompleted" })]
-		[InlineData(6, "C07S12", new[] { "TutorialStarted", Next, Next, Next, "BuildMenuOpened", "BuildingLocationSelected",
-			"BuildingSpotSelected", "CardDiscarded", "CoalTransported", "FlippingDetected", Next, "PostActionAnimationEnded" },
-			new[] { "ActionAnimationCompleted" })]
 		public void WorkaroundChapterRunsToItsLastStep(int chapter, string last, string[] events, string[] released)
 		{
 			TestGame.Boot();
