@@ -59,10 +59,21 @@ public static class Program
 				}
 				lottery.AddComponent<SellCottonToDistantMarketLoteryPopup>().lotteryButtons = lotteryButtons;
 				lottery.SetActive(true);
+				// The game log's action list prefab (a scrollable list), which the log popup instantiates from Awake, where
+				// it also finds the view: it wakes once both are set.
+				GameObject.Find("Prefabs").SetActive(false);
+				GameObject actionList = GameObject.Find("Prefabs/ActionList");
+				Wire(actionList.transform.Find("GameList").gameObject.AddComponent<ScrollableAreaComponent>());
+				actionList.AddComponent<ActionListController>();
+				GameObject gameLog = GameObject.Find("GameLogPopup");
+				gameLog.SetActive(false);
+				gameLog.AddComponent<GameLogPopupController>().ActionListPrefab = actionList;
+				// The board's connections sit under the board, where the view finds them by name and by path.
+				GameObject.Find("Board/Connections").AddComponent<ConnectionsController>();
 				GameplayView view = GameObject.Find("02_UI").AddComponent<GameplayView>();
+				gameLog.SetActive(true);
 				GameObject.Find("GameReportPopup/Popup/StatisticsButton").GetComponent<tk2dUIItem>().OnClickUIItem += view.ShowStatisticsButtonClicked;
 				// The money track prefab (a scrollable track) that the loan popup and the game report show from Start.
-				GameObject.Find("Prefabs").SetActive(false);
 				GameObject moneyTrack = GameObject.Find("Prefabs/MoneyTrack");
 				moneyTrack.AddComponent<MoneyTrackController>();
 				Wire(moneyTrack.AddComponent<ScrollableAreaComponent>());

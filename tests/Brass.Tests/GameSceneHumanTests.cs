@@ -141,14 +141,147 @@ namespace Brass.Tests
 		}
 
 		[Fact]
-		public void ReportMarketsCardsAndIndustriesOpen()
+		public void DevelopACottonMillWithIronFromTheMarket()
+		{
+			Player player = StartTurn();
+			Card card = player.hand[0];
+			int mills = player.cottonMills.Count;
+
+			Tap("Actions/Develop");
+			TapCard(card);
+			// The industries summary shows the top tile of each kind under its UnityID.
+			Tap("IndustriesSummary/" + player.GetTopBuilding(typeof(CottonMill)).UnityID);
+			Send("IndustriesDetails", "OnDevelopClicked");
+			Send("Markets", "OnIronPrice01");
+			Confirm();
+			// Develop is a complex action: decline a second development.
+			Send("QuestionPopup", "OnCancelClicked");
+
+			Assert.Equal(mills - 1, player.cottonMills.Count);
+			Assert.Equal(30 - 1, player.Cash);
+			Assert.DoesNotContain(card, player.hand);
+			Assert.Contains(GameState.Instance.ActionsExecuted, a => a is DevelopAction);
+			Assert.NotSame(player, GameLogic.CurrentPlayer());
+		}
+
+		[Fact]
+		public void DoubleBuildWithTwoCardsThatDoNotMatch()
+		{
+			BuildingSlot slot = null;
+			Player player = StartTurn(p =>
+			{
+				GameState.Instance.Actions = 2;
+				slot = R("Stockport").Slots.First(s => s.ValidBuildings.Length == 1 && s.ValidBuildings[0] == typeof(CottonMill));
+				p.hand.RemoveAll(c => c.UnityID.Contains("Stockport") || c.UnityID.Contains("CottonMill"));
+			});
+			Card card1 = player.hand[0], card2 = player.hand[1];
+
+			Tap("Actions/Build");
+			TapSlot(slot);
+			TapSelection();
+			Send("QuestionPopup", "OnOkClicked");
+			TapCard(card1);
+			TapCard(card2);
+			Confirm();
+
+			Assert.IsType<CottonMill>(slot.Building);
+			Assert.Equal(30 - 12, player.Cash);
+			Assert.DoesNotContain(card1, player.hand);
+			Assert.DoesNotContain(card2, player.hand);
+			Last<DoubleActionBuildAction>();
+			Assert.NotSame(player, GameLogic.CurrentPlayer());
+		}
+
+		[Fact]
+		public void LinkLancasterToPrestonByCanal()
+		{
+			Player player = StartTurn(p => Place(p.cottonMills.Pop(), "Lancaster", 0));
+			Card card = player.hand[0];
+
+			Tap("Actions/Connect");
+			TapCard(card);
+			Send("Board/Connections/Lancaster_Preston", "OnConnectionClicked");
+			TapSelection();
+			Confirm();
+
+			Assert.Same(player, GameLogic.GetConnection("Lancaster_Preston").Owner);
+			Assert.Equal(30 - 3, player.Cash);
+			Assert.DoesNotContain(card, player.hand);
+			Last<BuildLinkAction>();
+		}
+
+		[Fact]
+		public void SellCottonToAnotherPlayersPort()
+		{
+			CottonMill mill = null;
+			Port port = null;
+			Player player = StartTurn(p =>
+			{
+				mill = Place(p.cottonMills.Pop(), "Lancaster", 0);
+				port = Place(Next(p).ports.Pop(), "Lancaster", 1);
+			});
+			int income = player.IncomeTrackPosition, portIncome = port.owner.IncomeTrackPosition;
+
+			Tap("Actions/SellCotton");
+			TapCard(player.hand[0]);
+			TapSlot(mill.GetBuildingSlot());
+			TapSelection();
+			TapSlot(port.GetBuildingSlot());
+			// The port's item (the other one ships to the distant market).
+			Tap("SelectionPopup/Popup/ItemList/" + port.UnityID);
+			Confirm();
+
+			Assert.True(mill.Flipped);
+			Assert.True(port.Flipped);
+			Assert.Equal(income + mill.income, player.IncomeTrackPosition);
+			Assert.Equal(portIncome + port.income, port.owner.IncomeTrackPosition);
+			Assert.False(Last<SellCottonAction>().WasCottonShippedToDistantMarket());
+		}
+
+		[Fact]
+		public void BuildIronWorksBurningCoalFromAnotherPlayersMine()
+		{
+			CoalMine mine = null;
+			BuildingSlot slot = null;
+			Card card = null;
+			Player player = StartTurn(p =>
+			{
+				mine = Place(Next(p).coalMines.Pop(), "Manchester", R("Manchester").Slots.ToList().FindIndex(s => s.ValidBuildings.Contains(typeof(CoalMine))));
+				mine.AvailableCoal = 2;
+				slot = R("Manchester").Slots.First(s => s.ValidBuildings.Length == 1 && s.ValidBuildings[0] == typeof(IronWorks));
+				card = Give(p, "Manchester");
+			});
+			IronWorks works = player.ironWorks.Peek();
+
+			Tap("Actions/Build");
+			TapSlot(slot);
+			Tap("SelectionPopup/Popup/ItemList/" + works.UnityID);
+			TapCard(card);
+			// The coal step: the mine's slot on the board (as its popover).
+			TapSlot(mine.GetBuildingSlot());
+			Confirm();
+
+			Assert.Same(works, slot.Building);
+			Assert.Equal(1, mine.AvailableCoal);
+			Assert.Equal(30 - 5, player.Cash);
+			Assert.Same(mine, Last<BuildAction>().GetCoalSource());
+		}
+
+		[Fact]
+		public void ReportLogStatisticsMarketsCardsAndIndustriesOpen()
 		{
 			GameplayView view = GameSceneTests.LoadGameScene(TestGame.Players(3));
 			GameSceneTests.RunAndReadNewspapers(5f);
 
 			Send("02_UI", "GameReportClickHandler");
 			Assert.True(GameObject.Find("GameReportPopup").GetComponent<GameReportPopupController>().IsGameReportPopupVisible);
+			Tap("GameReportPopup/Popup/StatisticsButton");
+			Assert.True(GameObject.Find("StatisticsPopup").GetComponent<StatisticsPopupController>().IsVisible);
+			Send("StatisticsPopup", "OnCloseClicked");
 			Send("02_UI", "GameReportClickHandler");
+			Send("02_UI", "GameLogClickHandler");
+			Assert.True(GameObject.Find("GameLogPopup").GetComponent<GameLogPopupController>().IsPopupVisible);
+			Send("GameLogPopup", "OnCloseClicked");
 			Send("02_UI", "CoalClickHandler");
 			Assert.True(GameObject.Find("Markets").GetComponent<MarketsController>().IsMarketsVisible);
 			Send("02_UI", "CoalClickHandler");
