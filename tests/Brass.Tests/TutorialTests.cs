@@ -46,7 +46,7 @@ namespace Brass.Tests
 				"next", "=C02S15", "send NewTurnPopup OnPlayButton", "wait 10", "=C02S15a", "next", "=C02S15b", "next",
 				"=C02S16", "wait 10", "send NewTurnPopup OnPlayButton", "=C02S17", "next", "next", "next", "=C02S20",
 				"click Actions/02. ActionBuildConnection", "=C02S21", "send Cards/CardsContainer/RegionCard_Blackburn_Instance0 OnCardClicked", "=C02S22",
-				"send Connections/Preston_Wigan OnConnectionClicked", "=C02S23", "click SelectionPopup/Popup/ItemList/BrassInternals.Region_BrassInternals.Region",
+				"send Board/Connections/Preston_Wigan OnConnectionClicked", "=C02S23", "click SelectionPopup/Popup/ItemList/BrassInternals.Region_BrassInternals.Region",
 				"=C02S24", "click Checklist/ConfirmButton", "wait 5", "=C02S26", "next", "=C02S27", "click Actions/01. ActionBuildIndustry", "=C02S28",
 				"send IndustrySlots/Wigan/BuildingSlot_Wigan_CoalMine_Instance0 OnIndustrySlotClicked", "=C02S29",
 				"click SelectionPopup/Popup/ItemList/CoalMine_Tech1_Red_Instance0", "=C02S30", "send Cards/CardsContainer/RegionCard_Wigan_Instance0 OnCardClicked", "=C02S31",
