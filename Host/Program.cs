@@ -49,15 +49,17 @@ public static class Program
 			{
 				GameObject.Find("00_Scene/GameSceneController").AddComponent<GameSceneController>();
 				GameObject.Find("00_Scene/KeyboardInputManager").AddComponent<KeyboardInputManager>();
-				// The distant-market draw shows a covered button for each of the 12 distant-market tiles.
+				// The distant-market draw shows a covered button for each of the 12 distant-market tiles; a tap draws.
 				GameObject lottery = GameObject.Find("SellCottonToDistantMarketLoteryPopup");
 				lottery.SetActive(false);
 				GameObject[] lotteryButtons = new GameObject[12];
+				SellCottonToDistantMarketLoteryPopup draw = lottery.AddComponent<SellCottonToDistantMarketLoteryPopup>();
 				for (int i = 0; i < lotteryButtons.Length; i++)
 				{
-					lotteryButtons[i] = GameObject.Find("SellCottonToDistantMarketLoteryPopup/Popup/LotteryButton" + i);
+					lotteryButtons[i] = GameObject.Find("SellCottonToDistantMarketLoteryPopup/Popup/LotteryButtons/LotteryButton" + i);
+					lotteryButtons[i].GetComponent<tk2dUIItem>().OnClickUIItem += draw.OnLotteryClicked;
 				}
-				lottery.AddComponent<SellCottonToDistantMarketLoteryPopup>().lotteryButtons = lotteryButtons;
+				draw.lotteryButtons = lotteryButtons;
 				lottery.SetActive(true);
 				// The game log's action list prefab (a scrollable list), which the log popup instantiates from Awake, where
 				// it also finds the view: it wakes once both are set.
@@ -68,6 +70,8 @@ public static class Program
 				GameObject gameLog = GameObject.Find("GameLogPopup");
 				gameLog.SetActive(false);
 				gameLog.AddComponent<GameLogPopupController>().ActionListPrefab = actionList;
+				// The board's scroll area, which the map scrolling and the resource popovers move and measure.
+				Wire(GameObject.Find("GameWindow").GetComponent<ScrollableAreaComponent>());
 				// The board's connections sit under the board, where the view finds them by name and by path.
 				GameObject.Find("Board/Connections").AddComponent<ConnectionsController>();
 				GameplayView view = GameObject.Find("02_UI").AddComponent<GameplayView>();

@@ -82,7 +82,7 @@ namespace Brass.Tests
 			Assert.True(GameObject.Find("Actions/05. ActionTakeLoan").GetComponent<tk2dUIItem>().SimulateClick());
 			Engine.RunFor(3f);
 			Assert.True(GameObject.Find("Checklist").activeSelf);
-			GameObject.Find("Checklist/CancelButton").GetComponent<tk2dUIItem>().SimulateClick();
+			GameObject.Find("Checklist/BackButton").GetComponent<tk2dUIItem>().SimulateClick();
 			Engine.RunFor(3f);
 			Assert.Equal(money, player.Cash);
 			Assert.Equal(hand, player.hand.Count);

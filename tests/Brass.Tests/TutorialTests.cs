@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 using BrassInternals;
 using BrassUnity;
@@ -35,10 +33,6 @@ namespace Brass.Tests
 		{
 			{ 1, new[] { "=C01S01", "next", "next", "next", "next", "next", "=C01S06",
 				"send 02_UI StartNextTutorial", "wait 3", "=C02S01" } },
-			{ 5, new[] { "=C05S01", "next", "next", "=C05S03", "click Actions/05. ActionTakeLoan", "=C05S04",
-				"send Cards/CardsContainer/RegionCard_Fleetwood_Instance0 OnCardClicked", "=C05S05", "send LoanPopup OnTakeLoan30", "=C05S06",
-				"send LoanPopup OnConfirmClicked", "wait 5", "=C05S08",
-				"send 02_UI StartNextTutorial", "wait 3", "=C07S01" } },
 			{ 2, new[] { "=C02S01", "next", "next", "next", "next", "next", "next", "next", "=C02S08", "click Actions/01. ActionBuildIndustry",
 				"=C02S09", "send IndustrySlots/Preston/BuildingSlot_Preston_CottonMill_Port_Instance0 OnIndustrySlotClicked",
 				"=C02S10", "click SelectionPopup/Popup/ItemList/CottonMill_Tech1_Red_Instance0", "=C02S11",
@@ -51,6 +45,36 @@ namespace Brass.Tests
 				"send IndustrySlots/Wigan/BuildingSlot_Wigan_CoalMine_Instance0 OnIndustrySlotClicked", "=C02S29",
 				"click SelectionPopup/Popup/ItemList/CoalMine_Tech1_Red_Instance0", "=C02S30", "send Cards/CardsContainer/RegionCard_Wigan_Instance0 OnCardClicked", "=C02S31",
 				"click Checklist/ConfirmButton", "=C02S32", "send 02_UI StartNextTutorial", "wait 3", "=C03S01" } },
+			{ 3, new[] { "=C03S01", "next", "next", "next", "=C03S04", "click Actions/01. ActionBuildIndustry", "=C03S05",
+				"send IndustrySlots/Blackburn/BuildingSlot_Blackburn_IronWorks_Instance0 OnIndustrySlotClicked", "=C03S06",
+				"click SelectionPopup/Popup/ItemList/IronWorks_Tech1_Red_Instance0", "=C03S07",
+				"send Cards/CardsContainer/RegionCard_Blackburn_Instance0 OnCardClicked", "=C03S08",
+				"send IndustrySlots/Wigan/BuildingSlot_Wigan_CoalMine_Instance1 OnIndustrySlotClicked", "=C03S09",
+				"click Checklist/ConfirmButton", "wait 5", "=C03S11", "next", "next", "next", "next", "=C03S15",
+				"click Actions/04. ActionDevelop", "=C03S16", "send Cards/CardsContainer/RegionCard_Preston_Instance1 OnCardClicked", "=C03S17",
+				"click IndustriesSummary/CottonMill_Tech1_Red_Instance1", "=C03S18", "send IndustriesDetails OnDevelopClicked", "=C03S19",
+				"send IndustrySlots/Blackburn/BuildingSlot_Blackburn_IronWorks_Instance0 OnIndustrySlotClicked", "=C03S20",
+				"click Checklist/ConfirmButton", "wait 5", "=C03S20", "click QuestionPopup/Popup/OkButton", "=C03S21",
+				"click IndustriesSummary/CottonMill_Tech1_Red_Instance2", "=C03S22", "send IndustriesDetails OnDevelopClicked", "=C03S23",
+				"send IndustrySlots/Blackburn/BuildingSlot_Blackburn_IronWorks_Instance0 OnIndustrySlotClicked", "=C03S24",
+				"send 02_UI StartNextTutorial", "wait 3", "=C04S01" } },
+			{ 4, new[] { "=C04S01", "next", "next", "next", "next", "=C04S05", "click Actions/03. ActionShip", "=C04S06", "click Checklist/BackButton", "=C04S07",
+				"click Actions/03. ActionShip", "=C04S08", "send Cards/CardsContainer/RegionCard_Preston_Instance1 OnCardClicked", "=C04S09",
+				"send IndustrySlots/Preston/BuildingSlot_Preston_CottonMill_Port_Instance0 OnIndustrySlotClicked", "=C04S10",
+				"click SelectionPopup/Popup/ItemList/CottonMill_Tech1_Red_Instance0", "=C04S11",
+				"send IndustrySlots/Warrington & Runcorn/BuildingSlot_Warrington & Runcorn_Port_Instance0 OnIndustrySlotClicked", "=C04S12",
+				"click SelectionPopup/Popup/ItemList/DistantMarket", "=C04S13",
+				"click SellCottonToDistantMarketLoteryPopup/Popup/LotteryButtons/LotteryButton0", "wait 5", "=C04S13",
+				"send SellCottonToDistantMarketLoteryPopup OnCloseClicked", "wait 15", "=C04S14", "click QuestionPopup/Popup/OkButton", "=C04S15",
+				"send IndustrySlots/Warrington & Runcorn/BuildingSlot_Warrington & Runcorn_CottonMill_CoalMine_Instance0 OnIndustrySlotClicked", "=C04S16",
+				"click SelectionPopup/Popup/ItemList/CottonMill_Tech1_Red_Instance1", "=C04S17",
+				"send IndustrySlots/Liverpool/BuildingSlot_Liverpool_Port_Instance0 OnIndustrySlotClicked", "=C04S18",
+				"click SelectionPopup/Popup/ItemList/Port_Tech1_Red_Instance0", "=C04S19", "click Checklist/ConfirmButton", "wait 20", "=C04S21",
+				"send 02_UI StartNextTutorial", "wait 3", "=C05S01" } },
+			{ 5, new[] { "=C05S01", "next", "next", "=C05S03", "click Actions/05. ActionTakeLoan", "=C05S04",
+				"send Cards/CardsContainer/RegionCard_Fleetwood_Instance0 OnCardClicked", "=C05S05", "send LoanPopup OnTakeLoan30", "=C05S06",
+				"send LoanPopup OnConfirmClicked", "wait 5", "=C05S08",
+				"send 02_UI StartNextTutorial", "wait 3", "=C07S01" } },
 			{ 7, new[] { "=C07S01", "next", "next", "next", "=C07S04", "click Actions/01. ActionBuildIndustry", "=C07S05",
 				"send IndustrySlots/Bolton/BuildingSlot_Bolton_IronWorks_Instance0 OnIndustrySlotClicked", "=C07S06", "click SelectionPopup/Popup/ItemList/IronWorks_Tech1_Red_Instance0",
 				"=C07S07", "send Cards/CardsContainer/RegionCard_Bolton_Instance0 OnCardClicked", "=C07S08", "send Markets OnCoalPrice05", "wait 5", "=C07S09",
@@ -115,131 +139,6 @@ namespace Brass.Tests
 			}
 			object tutorial = Field(GameObject.Find("02_UI").GetComponent<GameplayView>().Presenter, "TutorialPresenter");
 			return ((StateMachine<TutorialState, TutorialTrigger>)Field(tutorial, "tutorialStateMachine")).State.ToString();
-		}
-
-		private const string Next = "TutorialAdvanced";
-
-		// WORKAROUND for chapters 3 (develop) and 4 (sell cotton), which do not run through the game yet: the game's own
-		// TutorialPresenter is made inert and a fresh one is driven by the triggers its steps wait for.
-		[Theory]
-		[InlineData(2, "C03S24", new[] { "TutorialStarted", Next, Next, Next, "BuildMenuOpened", "BuildingLocationSelected",
-			"BuildingSpotSelected", "CoalPopoversOpened", "CoalTransported", "ActionConfirmed", "PostActionAnimationEnded", Next, Next, Next, Next,
-			"DevelopmentActionStarted", "DevelopmentMenuOpened", "DevelopmentDetailsOpened", "IronPopoversOpened", "IronTransported",
-			"DevelopmentMenuOpened", "DevelopmentDetailsOpened", "IronPopoversOpened", "IronTransported" }, new string[0])]
-		[InlineData(3, "C04S21", new[] { "TutorialStarted", Next, Next, Next, Next, "SellCottonActionStarted", "TutorialStarted",
-			"SellCottonActionStarted", "CardDiscarded", "SellCottonSourceLocationSelected", "SellCottonSourceSelected",
-			"SellCottonDestinationLocationSelected", "SellCottonDestinationSelected", "ComplexActionPopupAnimationCompleted",
-			"SellCottonActionStarted", "SellCottonSourceLocationSelected", "SellCottonSourceSelected", "SellCottonDestinationLocationSelected",
-			"SellCottonDestinationSelected", "ActionConfirmed", "PostActionAnimationEnded" }, new string[0])]
-		public void WorkaroundChapterRunsToItsLastStep(int chapter, string last, string[] events, string[] released)
-		{
-			TestGame.Boot();
-			Engine.SceneLoader = name =>
-			{
-				Program.Scenes[name]();
-				if (name == "GameScene")
-				{
-					GameObject.Find("02_UI").AddComponent<GameplayView>();
-				}
-			};
-			// From Help & Tutorial, as the Host is driven.
-			Application.LoadLevel("MainMenuScene");
-			Engine.RunFor(5f);
-			GameObject.Find("01_UI").SendMessage("OnHelpAndTutorialClicked", null, SendMessageOptions.RequireReceiver);
-			Engine.RunFor(1f);
-			GameObject.Find("01_UI").SendMessage("OnPlayTutorialChapter0" + (chapter + 1) + "Clicked", null, SendMessageOptions.RequireReceiver);
-			Engine.RunFor(1f);
-			try
-			{
-				Drive(chapter, last, events, released);
-			}
-			finally
-			{
-				// The game scene goes, and its presenter with it (as on leaving to the menu).
-				Engine.SceneLoader = name => { };
-				Application.LoadLevel("Empty");
-				Engine.RunFrame();
-			}
-		}
-
-		private static void Drive(int chapter, string last, string[] events, string[] released)
-		{
-			Assert.Equal(GameLogic.GameType.TUTORIAL_CHAPTER_01 + chapter, GameLogic.TypeOfGame);
-			GameplayView view = GameObject.Find("02_UI").GetComponent<GameplayView>();
-			TutorialPresenter started = (TutorialPresenter)Field(view.Presenter, "TutorialPresenter");
-			Assert.True(started.IsTutorialInProgress);
-			// The game itself starts the chapter: its first trigger (TutorialStarted, or EndOfEraStarted for chapter 6) has come.
-			TutorialState first = Enum.Parse<TutorialState>("C0" + (chapter + 1) + "S01");
-			Assert.Equal(first, Machine(started).State);
-
-			// PENDING (the game scene does not run its actions in the Host yet): the rest is driven on a TutorialPresenter of
-			// the same view, whose held-back gameplay triggers go to a recorder; the game's own one is left idle.
-			typeof(TutorialPresenter).GetField("tutorialStateMachine", BindingFlags.Instance | BindingFlags.NonPublic)
-				.SetValue(started, new StateMachine<TutorialState, TutorialTrigger>(TutorialState.Idle));
-			var tutorial = new TutorialPresenter(view);
-			tutorial.StartTutorial((TutorialPresenter.TutorialChapter)chapter);
-			var machine = Machine(tutorial);
-			var gameplay = new StateMachine<GameplayState, GameplayTrigger>(GameplayState.ActionEnd);
-			var fired = new List<string>();
-			gameplay.OnUnhandledTrigger((state, trigger) => fired.Add(trigger.ToString()));
-			foreach (string e in events)
-			{
-				TutorialState before = machine.State;
-				Raise(e, view, tutorial, gameplay);
-				Assert.NotEqual(before, machine.State);
-			}
-
-			Assert.Equal(last, machine.State.ToString());
-			Assert.Equal(released, fired);
-		}
-
-		private static StateMachine<TutorialState, TutorialTrigger> Machine(TutorialPresenter tutorial)
-		{
-			return (StateMachine<TutorialState, TutorialTrigger>)Field(tutorial, "tutorialStateMachine");
-		}
-		/// <summary>
-		/// What sends each trigger in the game: the Next button, a gameplay trigger the presenter holds back, a transition
-		/// of the gameplay machine, or a GameplayView event.
-		/// </summary>
-		private static void Raise(string e, GameplayView view, TutorialPresenter tutorial, StateMachine<GameplayState, GameplayTrigger> gameplay)
-		{
-			var transitions = new Dictionary<string, GameplayTrigger>
-			{
-				{ "BuildMenuOpened", GameplayTrigger.StartBuildChecklist }, { "BuildingSpotSelected", GameplayTrigger.BuildLocationSelected },
-				{ "CardDiscarded", GameplayTrigger.DiscardCardAnimationCompleted }, { "ActionConfirmed", GameplayTrigger.ActionConfirmCompleted },
-				{ "NewTurnPopupClosed", GameplayTrigger.NewTurnPopupHideAnimationCompleted }, { "ConnectionMenuOpened", GameplayTrigger.StartConnectChecklist },
-				{ "ConnectionSpotSelected", GameplayTrigger.ConnectLocationSelected }, { "CoalTransported", GameplayTrigger.DeliverCoalStepCompleted },
-				{ "DevelopmentActionStarted", GameplayTrigger.StartDevelopChecklist }, { "IronTransported", GameplayTrigger.TakeIronStepCompleted },
-				{ "SellCottonActionStarted", GameplayTrigger.StartSellCottonChecklist }, { "SellCottonSourceSelected", GameplayTrigger.SellCottonSourceSelected },
-				{ "SellCottonDestinationSelected", GameplayTrigger.SellCottonDestinationSelected }, { "TakeLoanActionStarted", GameplayTrigger.StartLoanChecklist },
-				{ "PostActionAnimationEnded", GameplayTrigger.PostActionAnimationsEnded }, { "TutorialStarted", GameplayTrigger.ActionCancelCompleted },
-			};
-			var redirected = new Dictionary<string, GameplayTrigger>
-			{
-				{ "NewTurnDetected", GameplayTrigger.ActionEnded }, { "FlippingDetected", GameplayTrigger.ActionAnimationCompleted },
-				{ "EndOfEraStarted", GameplayTrigger.EndOfEraStarted }, { "EndOfEraSummaryClosed", GameplayTrigger.EndOfEraSummaryClosed },
-				{ "EndOfEraRetireConnectionsCompleted", GameplayTrigger.EndOfEraRetireConnectionsCompleted },
-				{ "EndOfEraScoreForBuildingsCompleted", GameplayTrigger.EndOfEraScoreForBuildingsCompleted },
-				{ "EndOfEraCompleted", GameplayTrigger.EndOfEraCompleted },
-			};
-			if (e == Next)
-			{
-				view.AdvanceTutorial();
-			}
-			else if (transitions.ContainsKey(e))
-			{
-				GameplayState to = e == "TutorialStarted" ? GameplayState.ReadyToStartAction : GameplayState.Checklist;
-				tutorial.GameplayStateMachineTransitionHandler(
-					new StateMachine<GameplayState, GameplayTrigger>.Transition(GameplayState.Checklist, to, transitions[e], new object[0]));
-			}
-			else if (redirected.ContainsKey(e))
-			{
-				tutorial.RedirectTrigger(redirected[e], gameplay);
-			}
-			else
-			{
-				typeof(TutorialPresenter).GetMethod(e + "Handler").Invoke(tutorial, null);
-			}
 		}
 
 		private static object Field(object target, string name)

@@ -45,7 +45,7 @@ namespace BrassUnity
             Title = transform.Find("Title").GetComponent<tk2dTextMesh>();
             Steps = transform.Find("Steps");
             ConfirmButton = transform.Find("ConfirmButton").GetComponent<tk2dUIItem>();
-            CancelButton = transform.Find("CancelButton").GetComponent<tk2dUIItem>();
+            CancelButton = transform.Find("BackButton").GetComponent<tk2dUIItem>();  // "BackButton": the tutorial leaves it live (TutorialPresenter.BlockUI)
             SkipButton = transform.Find("SkipButton").GetComponent<tk2dUIItem>();
             ConfirmButton.OnClick += () => ConfirmAction();
             CancelButton.OnClick += () => CancelAction();
