@@ -60,6 +60,13 @@ public static class Program
 				lottery.SetActive(true);
 				GameObject.Find("02_UI").AddComponent<GameplayView>();
 				GameObject.Find("02_UI").AddComponent<AnimationController>();
+				// The money track prefab that the game report and the loan popup show (from Start): a scrollable area.
+				GameObject.Find("Prefabs").SetActive(false);
+				GameObject moneyTrack = GameObject.Find("Prefabs/MoneyTrack");
+				Wire(moneyTrack.AddComponent<ScrollableAreaComponent>());
+				moneyTrack.AddComponent<MoneyTrackController>();
+				GameObject.Find("GameReportPopup").GetComponent<GameReportPopupController>().MoneyTrackPrefab = moneyTrack;
+				GameObject.Find("LoanPopup").GetComponent<LoanPopupController>().MoneyTrackPrefab = moneyTrack;
 				GameObject.Find("LoadingScreen").AddComponent<LoadingScreenComponent>();
 			}
 		},

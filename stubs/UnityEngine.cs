@@ -48,9 +48,14 @@ namespace UnityEngine
 			}
 			foreach (MonoBehaviour behaviour in behaviours.ToArray())
 			{
-				if (behaviour.started && behaviour.IsLive())
+				MethodInfo update;
+				if (!updates.TryGetValue(behaviour.GetType(), out update))
 				{
-					Call(behaviour, "Update");
+					updates[behaviour.GetType()] = update = FindMethod(behaviour.GetType(), "Update", 0);
+				}
+				if (update != null && behaviour.started && behaviour.IsLive())
+				{
+					Invoke(behaviour, update);
 				}
 			}
 			foreach (Coroutine coroutine in coroutines.ToArray())
@@ -244,7 +249,11 @@ namespace UnityEngine
 		// Calls a parameterless Unity message (Awake, Start, Update, ...) however it is declared; like Unity, logs what it throws.
 		internal static void Call(MonoBehaviour behaviour, string message)
 		{
-			MethodInfo method = FindMethod(behaviour.GetType(), message, 0);
+			Invoke(behaviour, FindMethod(behaviour.GetType(), message, 0));
+		}
+
+		private static void Invoke(MonoBehaviour behaviour, MethodInfo method)
+		{
 			if (method == null)
 			{
 				return;
@@ -259,19 +268,28 @@ namespace UnityEngine
 			}
 		}
 
+		// Looked up once per type, name and parameter count; Update (called on every behaviour every frame) once per type.
+		private static readonly Dictionary<(Type, string, int), MethodInfo> methods = new Dictionary<(Type, string, int), MethodInfo>();
+		private static readonly Dictionary<Type, MethodInfo> updates = new Dictionary<Type, MethodInfo>();
+
 		internal static MethodInfo FindMethod(Type type, string name, int parameters)
 		{
-			for (Type t = type; t != null && t != typeof(MonoBehaviour); t = t.BaseType)
+			MethodInfo found;
+			if (methods.TryGetValue((type, name, parameters), out found))
+			{
+				return found;
+			}
+			for (Type t = type; t != null && t != typeof(MonoBehaviour) && found == null; t = t.BaseType)
 			{
 				foreach (MethodInfo method in t.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (method.Name == name && method.GetParameters().Length == parameters)
+					if (found == null && method.Name == name && method.GetParameters().Length == parameters)
 					{
-						return method;
+						found = method;
 					}
 				}
 			}
-			return null;
+			return methods[(type, name, parameters)] = found;
 		}
 	}
 

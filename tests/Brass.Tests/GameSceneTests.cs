@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Reflection;
 using BrassInternals;
 using BrassUnity;
 using UnityEngine;
@@ -43,9 +44,15 @@ namespace Brass.Tests
 			for (float t = 0; t < seconds; t += 1f)
 			{
 				Engine.RunFor(1f);
-				if (GameObject.Find("NewTurnPopup").GetComponent<NewTurnPopupController>().IsNewTurnPopupVisible)
+				// (The final newspaper, at the game's end, is left up: it has Exit to menu instead.)
+				if (GameObject.Find("NewTurnPopup").GetComponent<NewTurnPopupController>().IsNewTurnPopupVisible && GameState.Instance.Period != Periods.Endgame)
 				{
 					GameObject.Find("NewTurnPopup").SendMessage("OnPlayButton", null, SendMessageOptions.RequireReceiver);
+				}
+				// The era summary (the game report) waits for its close.
+				if (GameObject.Find("GameReportPopup").GetComponent<GameReportPopupController>().IsGameReportPopupVisible)
+				{
+					GameObject.Find("GameReportPopup").SendMessage("OnCloseClicked", null, SendMessageOptions.RequireReceiver);
 				}
 				// A replay's message (e.g. a failed distant-market sale) and the era summary wait for their close.
 				foreach (string popup in new[] { "InfoPopup", "EndOfEraSummaryPopup" })
@@ -68,6 +75,37 @@ namespace Brass.Tests
 			// Each AI move went through the presenter's checklist replay: three rounds and more are played.
 			Assert.True(GameState.Instance.ActionsExecuted.Count >= 9, "actions: " + GameState.Instance.ActionsExecuted.Count);
 			Assert.True(GameState.Instance.GameTurn >= 2, "turn: " + GameState.Instance.GameTurn);
+		}
+
+		private static GameplayState PresenterState(GameplayView view)
+		{
+			object machine = typeof(GameplayPresenter).GetField("gameplayStateMachine", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(view.Presenter);
+			return ((Stateless.StateMachine<GameplayState, GameplayTrigger>)machine).State;
+		}
+
+		[Fact]
+		public void AllAIGamePlaysToItsFinalNewspaperAndGoesBackToTheMenu()
+		{
+			GameplayView view = LoadGameScene(TestGame.Players(3, p => new NormalAI()));
+
+			// Both eras, their summaries and scoring, to the final newspaper (RunAndReadNewspapers leaves that one up).
+			NewTurnPopupController newspaper = GameObject.Find("NewTurnPopup").GetComponent<NewTurnPopupController>();
+			for (int i = 0; i < 60 && !(GameState.Instance.Period == Periods.Endgame && newspaper.IsNewTurnPopupVisible); i++)
+			{
+				RunAndReadNewspapers(30f);
+			}
+			Assert.Equal(Periods.Endgame, GameState.Instance.Period);
+			Assert.True(GameState.Instance.GameTurn >= 16, "turn: " + GameState.Instance.GameTurn);
+			Assert.Equal(GameplayState.EndOfEraGameSummaryNewspaper, PresenterState(view));
+			Assert.Equal("NEWSPAPER_END_GAME_TITLE", GameObject.Find("NewTurnPopup/Popup/SummaryHeader").GetComponent<tk2dTextMesh>().text);
+
+			// Its exit goes back to the main menu; the finished game is no longer offered for resume.
+			GameObject.Find("NewTurnPopup").SendMessage("OnExitToMenu", null, SendMessageOptions.RequireReceiver);
+			Assert.Equal(GameplayState.TopLevelEnd, PresenterState(view));
+			Engine.RunFor(10f);
+			Assert.NotEmpty(Object.FindObjectsOfType(typeof(MainMenuView)));
+			Assert.Empty(Object.FindObjectsOfType(typeof(GameplayView)));
+			Assert.False(GameSaveManager.CanResumeGame());
 		}
 
 		[Fact]
