@@ -58,8 +58,17 @@ public static class Program
 				}
 				lottery.AddComponent<SellCottonToDistantMarketLoteryPopup>().lotteryButtons = lotteryButtons;
 				lottery.SetActive(true);
-				GameObject.Find("02_UI").AddComponent<GameplayView>();
+				// The in-game settings popup has its Back to menu button (a scene setting the view reads in Awake).
+				GameObject settings = GameObject.Find("SettingsView");
+				settings.SetActive(false);
+				SettingsView settingsView = settings.AddComponent<SettingsView>();
+				typeof(SettingsView).GetField("showBackToMenuButton", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(settingsView, true);
+				Wire(settingsView);
+				settings.SetActive(true);
+				GameplayView view = GameObject.Find("02_UI").AddComponent<GameplayView>();
 				GameObject.Find("02_UI").AddComponent<AnimationController>();
+				GameObject.Find("MenuButton").GetComponent<tk2dUIItem>().OnClickUIItem += view.MenuClickHandler;
+				GameObject.Find("SettingsView/backToMenuButton").GetComponent<tk2dUIItem>().OnClick += view.MenuBackToMainMenuClickHandler;
 				// The money track prefab that the game report and the loan popup show (from Start): a scrollable area.
 				GameObject.Find("Prefabs").SetActive(false);
 				GameObject moneyTrack = GameObject.Find("Prefabs/MoneyTrack");

@@ -88,10 +88,10 @@ namespace UnityEngine
 			}
 		}
 
+		// Runs frames for that much real time: frames go on while the game is paused (Time.timeScale 0).
 		public static void RunFor(float seconds)
 		{
-			float end = time + seconds;
-			while (time < end && !QuitRequested)
+			for (float elapsed = 0f; elapsed < seconds && !QuitRequested; elapsed += FrameTime)
 			{
 				RunFrame();
 			}

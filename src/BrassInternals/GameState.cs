@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
 using System.Xml.Serialization;
 
 namespace BrassInternals
@@ -340,7 +341,31 @@ namespace BrassInternals
 			Directory.CreateDirectory(dir);
 			string file = Path.Combine(dir, IncrementalFileName);
 			Write(file + ".new");
+			KeepAIs(file, file + ".new");
 			File.Move(file + ".new", file, true);
+		}
+
+		/// <summary>
+		/// The players' AIs belong to the game's start: a later save of the same game (same seed) made once they are
+		/// unregistered (GameSceneController.GoBackToMenu) keeps them.
+		/// </summary>
+		private static void KeepAIs(string last, string next)
+		{
+			if (!File.Exists(last) || Instance.Players.Any(p => p.ControllingAI != null))
+			{
+				return;
+			}
+			XDocument before = XDocument.Load(last), now = XDocument.Load(next);
+			if (before.Root.Element("Random").Element("seed").Value != now.Root.Element("Random").Element("seed").Value)
+			{
+				return;
+			}
+			List<XElement> players = now.Root.Element("Players").Elements().ToList(), saved = before.Root.Element("Players").Elements().ToList();
+			for (int i = 0; i < players.Count && i < saved.Count; i++)
+			{
+				players[i].Add(saved[i].Elements("BrassAI"));
+			}
+			now.Save(next);
 		}
 
 		public static void DeserializeIncremental(string name)

@@ -108,6 +108,42 @@ namespace Brass.Tests
 			Assert.False(GameSaveManager.CanResumeGame());
 		}
 
+		private static string Summary()
+		{
+			GameState state = GameState.Instance;
+			return state.GameTurn + " " + state.PlayerTurn + " " + state.Actions + ": "
+				+ string.Join(", ", state.Players.Select(p => p.Name + " " + p.Cash + " " + p.IncomeTrackPosition + " " + p.hand.Count));
+		}
+
+		[Fact]
+		public void MenuBackToTheMainMenuSavesTheGameAndTheMenuResumesIt()
+		{
+			LoadGameScene(TestGame.Players(3, p => new NormalAI()));
+			RunAndReadNewspapers(60f);
+
+			// Menu, Back to menu: the game is saved and the main menu comes.
+			Assert.True(GameObject.Find("MenuButton").GetComponent<tk2dUIItem>().SimulateClick());
+			Engine.RunFor(2f);
+			Assert.True(GameObject.Find("SettingsView/backToMenuButton").GetComponent<tk2dUIItem>().SimulateClick());
+			Engine.RunFor(10f);
+			Assert.NotEmpty(Object.FindObjectsOfType(typeof(MainMenuView)));
+			Assert.Empty(Object.FindObjectsOfType(typeof(GameplayView)));
+			Assert.True(GameSaveManager.CanResumeGame());
+			int turn = GameState.Instance.GameTurn;
+			string saved = Summary();
+
+			// The menu's Offline, Continue: the saved game is loaded in the game scene and goes on.
+			GameObject.Find("01_UI").SendMessage("OnOfflinePlayClicked", null, SendMessageOptions.RequireReceiver);
+			Engine.RunFor(2f);
+			Assert.True(GameObject.Find("01_UI/02. Level/OfflineGameView/Popup/Buttons/ContinueGameButton").GetComponent<tk2dUIItem>().SimulateClick());
+			Engine.RunFor(5f);
+			Assert.NotEmpty(Object.FindObjectsOfType(typeof(GameplayView)));
+			Assert.Equal(saved, Summary());
+			RunAndReadNewspapers(60f);
+			Assert.NotEqual(saved, Summary());
+			Assert.True(GameState.Instance.GameTurn > turn, "turn: " + turn + " -> " + GameState.Instance.GameTurn);
+		}
+
 		[Fact]
 		public void HumanLoanIsCancelledThenTakenThroughItsChecklist()
 		{
