@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
+using System.Xml.Linq;
 using System.Xml.Serialization;
 
 namespace BrassInternals
@@ -340,7 +341,35 @@ namespace BrassInternals
 			Directory.CreateDirectory(dir);
 			string file = Path.Combine(dir, IncrementalFileName);
 			Write(file + ".new");
+			KeepAIs(file, file + ".new");
 			File.Move(file + ".new", file, true);
+		}
+
+		/// <summary>
+		/// The players' AIs belong to the game's start: a later save of the same game (same seed) made once they are
+		/// unregistered (GameSceneController.GoBackToMenu) keeps them.
+		/// </summary>
+		private static void KeepAIs(string last, string next)
+		{
+			if (!File.Exists(last) || Instance.Players.Any(p => p.ControllingAI != null))
+			{
+				return;
+			}
+			XDocument before = XDocument.Load(last), now = XDocument.Load(next);
+			if (before.Root.Element("Random").Element("seed").Value != now.Root.Element("Random").Element("seed").Value)
+			{
+				return;
+			}
+			// The turn order changes from round to round: each player is found by colour.
+			foreach (XElement player in now.Root.Element("Players").Elements())
+			{
+				XElement saved = before.Root.Element("Players").Elements().FirstOrDefault(p => p.Element("Color").Value == player.Element("Color").Value);
+				if (saved != null)
+				{
+					player.Add(saved.Elements("BrassAI"));
+				}
+			}
+			now.Save(next);
 		}
 
 		public static void DeserializeIncremental(string name)
