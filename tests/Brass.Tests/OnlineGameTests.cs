@@ -79,7 +79,7 @@ namespace Brass.Tests
 		/// <summary>
 		/// Three players register; the first creates a game, the others join, and the last one starts it as MainMenuPresenter does.
 		/// </summary>
-		private static int StartedGame(out string[] logins)
+		internal static int StartedGame(out string[] logins)
 		{
 			TestGame.Boot();
 			string tag = Guid.NewGuid().ToString("N");
@@ -103,12 +103,12 @@ namespace Brass.Tests
 			return gameId;
 		}
 
-		private static void LogIn(string login)
+		internal static void LogIn(string login)
 		{
 			Backend.Login(login, "pw", (s, title, messages) => Assert.Equal(HttpStatusCode.OK, s));
 		}
 
-		private static OnlineGame Get(int gameId)
+		internal static OnlineGame Get(int gameId)
 		{
 			OnlineGame game = null;
 			Backend.GetGame(gameId, (s, g) => game = g);
@@ -118,7 +118,7 @@ namespace Brass.Tests
 		/// <summary>
 		/// What MainMenuPresenter.OnLaunchOnlineGame does before the view launches the game.
 		/// </summary>
-		private static OnlineGame Launch(int gameId)
+		internal static OnlineGame Launch(int gameId)
 		{
 			OnlineGame game = Get(gameId);
 			Backend.GetActions(gameId, (s, actions) => game.Actions = actions);
@@ -127,7 +127,7 @@ namespace Brass.Tests
 			return game;
 		}
 
-		private static string Snapshot()
+		internal static string Snapshot()
 		{
 			GameState s = GameState.Instance;
 			return string.Join("; ", s.Players.Select(p => p.Color + " " + p.Cash + " " + p.IncomeTrackPosition + " " + string.Join(",", p.hand)))
