@@ -1,7 +1,8 @@
 // Stand-in for the online game server client (BrassBackend): the game's server is not rebuilt here.
 // Accounts, games and their action lists live in memory (static), so several players logged in one after the
 // other in one process share them. Each call is applied for real and answered synchronously through its
-// callback with the status code a REST server would give. Only the members the project calls.
+// callback with the status code a REST server would give. Game seeds come from a seeded generator (as
+// UnityEngine.Random is), so the games of a run are dealt alike from run to run. Only the members the project calls.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -34,7 +35,7 @@ namespace BrassUnity
 		private static readonly string[] Colors = { "Red", "Yellow", "Violet", "Green" };
 		private static readonly Dictionary<string, Account> Accounts = new Dictionary<string, Account>();
 		private static readonly Dictionary<int, OnlineGame> Games = new Dictionary<int, OnlineGame>();
-		private static readonly Random Rng = new Random();
+		private static readonly Random Rng = new Random(0);
 		private static int lastId;
 
 		private Account logged;
