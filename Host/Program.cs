@@ -74,8 +74,15 @@ public static class Program
 				Wire(GameObject.Find("GameWindow").GetComponent<ScrollableAreaComponent>());
 				// The board's connections sit under the board, where the view finds them by name and by path.
 				GameObject.Find("Board/Connections").AddComponent<ConnectionsController>();
+				// The in-game settings popup has its Back to menu button (a scene setting the view reads in Awake).
+				GameObject settings = GameObject.Find("SettingsView");
+				settings.SetActive(false);
+				SettingsView settingsView = settings.AddComponent<SettingsView>();
+				typeof(SettingsView).GetField("showBackToMenuButton", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(settingsView, true);
+				Wire(settingsView);
 				GameplayView view = GameObject.Find("02_UI").AddComponent<GameplayView>();
 				gameLog.SetActive(true);
+				settings.SetActive(true);
 				GameObject.Find("GameReportPopup/Popup/StatisticsButton").GetComponent<tk2dUIItem>().OnClickUIItem += view.ShowStatisticsButtonClicked;
 				// The money track prefab (a scrollable track) that the loan popup and the game report show from Start.
 				GameObject moneyTrack = GameObject.Find("Prefabs/MoneyTrack");
@@ -84,6 +91,8 @@ public static class Program
 				GameObject.Find("LoanPopup").GetComponent<LoanPopupController>().MoneyTrackPrefab = moneyTrack;
 				GameObject.Find("GameReportPopup").GetComponent<GameReportPopupController>().MoneyTrackPrefab = moneyTrack;
 				GameObject.Find("02_UI").AddComponent<AnimationController>();
+				GameObject.Find("MenuButton").GetComponent<tk2dUIItem>().OnClickUIItem += view.MenuClickHandler;
+				GameObject.Find("SettingsView/backToMenuButton").GetComponent<tk2dUIItem>().OnClick += view.MenuBackToMainMenuClickHandler;
 				GameObject.Find("LoadingScreen").AddComponent<LoadingScreenComponent>();
 			}
 		},

@@ -29,7 +29,7 @@ namespace BrassUnity
 		private bool showBackToMenuButton;
 
 		MainMenuView MainMenuView;
-		GameObject GameplayView;
+		GameplayView GameplayView;
 
 		[SerializeField]
 		private Vector3 defaultStartLocation = new Vector3(-300f, -290f, 0f);
@@ -147,10 +147,10 @@ namespace BrassUnity
 		{
 			if (showBackToMenuButton)
 			{
-				GameplayView = GameObject.Find("02_UI");
+				GameplayView = GameObject.Find("02_UI").GetComponent<GameplayView>();
 				CloseClicked += () =>
 				{
-					GameplayView.SendMessage("MenuCloseClickHandler", null, SendMessageOptions.RequireReceiver);
+					GameplayView.MenuCloseClickHandler();
 				};
 			}
 			else
