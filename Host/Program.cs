@@ -43,6 +43,13 @@ public static class Program
 				Wire(GameObject.Find("01_UI/02. Level/CreditsView").AddComponent<CreditsView>());
 				Wire(GameObject.Find("01_UI/02. Level/RulebookView").AddComponent<RulebookView>());
 				ui.SetActive(true);
+				// Each player slot's name box of the new offline game calls that slot's handler when its text changes.
+				string slots = "01_UI/03. Level/NewOfflineGameSetupView";
+				NewOfflineGameSetupView offlineSetup = GameObject.Find(slots).GetComponent<NewOfflineGameSetupView>();
+				GameObject.Find(slots + "/Popup/PlayerSlots/RedSlot/NameEditBox").GetComponent<tk2dUITextInput>().OnTextChange += offlineSetup.OnRedSlotTextChange;
+				GameObject.Find(slots + "/Popup/PlayerSlots/YellowSlot/NameEditBox").GetComponent<tk2dUITextInput>().OnTextChange += offlineSetup.OnYellowSlotTextChange;
+				GameObject.Find(slots + "/Popup/PlayerSlots/VioletSlot/NameEditBox").GetComponent<tk2dUITextInput>().OnTextChange += offlineSetup.OnVioletSlotTextChange;
+				GameObject.Find(slots + "/Popup/PlayerSlots/GreenSlot/NameEditBox").GetComponent<tk2dUITextInput>().OnTextChange += offlineSetup.OnGreenSlotTextChange;
 			}
 		},
 		{ "GameScene", () =>

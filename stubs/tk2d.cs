@@ -401,10 +401,20 @@ public class tk2dUITextInput : MonoBehaviour
 	[SerializeField]
 	private string text = string.Empty;
 
+	// Raised when the text is set, as typing does.
+	public event Action<tk2dUITextInput> OnTextChange;
+
 	public string Text
 	{
 		get { return text; }
-		set { text = value ?? string.Empty; }
+		set
+		{
+			text = value ?? string.Empty;
+			if (OnTextChange != null)
+			{
+				OnTextChange(this);
+			}
+		}
 	}
 }
 

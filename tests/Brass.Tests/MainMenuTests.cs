@@ -83,7 +83,7 @@ namespace Brass.Tests
 		}
 
 		[Fact]
-		public void NewOfflineGame_ThreePlayers_HumanAiLevel1AiLevel2_IsSavedAndTheGameSceneLoads()
+		public void NewOfflineGame_ThreePlayers_HumanAiLevel1AiLevel2_WithTypedNames_IsSavedAndTheGameSceneLoads()
 		{
 			string setup = "01_UI/03. Level/NewOfflineGameSetupView";
 			Send(Ui, "OnOfflinePlayClicked");
@@ -92,6 +92,8 @@ namespace Brass.Tests
 			Send(setup, "OnGameTotalPlayersPrev");
 			Send(setup, "OnYellowSlotToggle");
 			Send(setup, "OnYellowSlotToggle");
+			Type(setup + "/Popup/PlayerSlots/RedSlot/NameEditBox", "Ann");
+			Type(setup + "/Popup/PlayerSlots/YellowSlot/NameEditBox", "Bob");
 			Send(Ui, "OnNewOfflineGameCreateClicked");
 			Engine.RunFor(5f);
 
@@ -99,6 +101,7 @@ namespace Brass.Tests
 			Assert.True(GameSaveManager.CanResumeGame());
 			Assert.Equal(new[] { "HardAI", "NormalAI", "none" },
 				GameState.Instance.Players.Select(p => p.ControllingAI == null ? "none" : p.ControllingAI.GetType().Name).OrderBy(n => n, StringComparer.Ordinal));
+			Assert.Equal(new[] { "", "Ann", "Bob" }, GameState.Instance.Players.Select(p => p.Name).OrderBy(n => n, StringComparer.Ordinal));
 		}
 
 		[Fact]
