@@ -87,6 +87,18 @@ public static class Program
 				SettingsView settingsView = settings.AddComponent<SettingsView>();
 				typeof(SettingsView).GetField("showBackToMenuButton", BindingFlags.Instance | BindingFlags.NonPublic).SetValue(settingsView, true);
 				Wire(settingsView);
+				// The tutorial's popups, a prefab a step that slides in with a Next button; a chapter's last popup also has the
+				// next-chapter and menu buttons. Each chapter shows as many as its steps; set before the GameplayView starts it.
+				TutorialPopup("Prefabs/TutorialPopup");
+				TutorialPopup("Prefabs/LastTutorialPopup", "NextChapterButton", "StartNextTutorial", "TutorialMenuButton", "GoToTutorialMenu");
+				TutorialView tutorial = GameObject.Find("TutorialView").AddComponent<TutorialView>();
+				tutorial.chapterOnePopups = TutorialPopups(6);
+				tutorial.chapterTwoPopups = TutorialPopups(34);
+				tutorial.chapterThreePopups = TutorialPopups(24);
+				tutorial.chapterFourPopups = TutorialPopups(21);
+				tutorial.chapterFivePopups = TutorialPopups(8);
+				tutorial.chapterSixPopups = TutorialPopups(11);
+				tutorial.chapterSevenPopups = TutorialPopups(12);
 				GameplayView view = GameObject.Find("02_UI").AddComponent<GameplayView>();
 				gameLog.SetActive(true);
 				settings.SetActive(true);
@@ -136,6 +148,35 @@ public static class Program
 				field.SetValue(component, new GameObject[0]);
 			}
 		}
+	}
+
+	/// <summary>
+	/// A tutorial popup prefab: its TutorialPopupController and Popup, with a Next button and the given more buttons, each
+	/// sending its method to the GameplayView on 02_UI when tapped.
+	/// </summary>
+	private static void TutorialPopup(string path, params string[] moreButtons)
+	{
+		GameObject.Find(path).AddComponent<TutorialPopupController>();
+		List<string> buttons = new List<string> { "NextButton", "AdvanceTutorial" };
+		buttons.AddRange(moreButtons);
+		for (int i = 0; i < buttons.Count; i += 2)
+		{
+			GameObject button = GameObject.Find(path + "/Popup/" + buttons[i]);
+			button.AddComponent<BoxCollider>();
+			tk2dUIItem item = button.AddComponent<tk2dUIItem>();
+			item.sendMessageTarget = GameObject.Find("02_UI");
+			item.SendMessageOnClickMethodName = buttons[i + 1];
+		}
+	}
+
+	private static GameObject[] TutorialPopups(int count)
+	{
+		GameObject[] popups = new GameObject[count];
+		for (int i = 0; i < count; i++)
+		{
+			popups[i] = GameObject.Find(i < count - 1 ? "Prefabs/TutorialPopup" : "Prefabs/LastTutorialPopup");
+		}
+		return popups;
 	}
 
 	public static int Main()

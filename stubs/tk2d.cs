@@ -222,6 +222,10 @@ public class tk2dUIItem : MonoBehaviour
 {
 	private bool pressed;
 
+	// A button wired in a scene file: a click sends this message to the target (Instantiate copies both, as a prefab keeps them).
+	public GameObject sendMessageTarget;
+	public string SendMessageOnClickMethodName = string.Empty;
+
 	public event Action OnClick;
 	public event Action<tk2dUIItem> OnClickUIItem;
 	public event Action OnDown;
@@ -236,7 +240,7 @@ public class tk2dUIItem : MonoBehaviour
 		get { return pressed; }
 	}
 
-	// A press and release on the item, as a touch would make it: OnDown, then OnUp, OnClick, OnClickUIItem and OnRelease.
+	// A press and release on the item, as a touch would make it: OnDown, then OnUp, OnClick, OnClickUIItem, the message and OnRelease.
 	// An item on an inactive object, or whose collider is disabled, cannot be touched: then nothing happens and false is returned.
 	public bool SimulateClick()
 	{
@@ -267,6 +271,10 @@ public class tk2dUIItem : MonoBehaviour
 			if (OnClickUIItem != null)
 			{
 				OnClickUIItem(this);
+			}
+			if (sendMessageTarget != null && SendMessageOnClickMethodName.Length > 0)
+			{
+				sendMessageTarget.SendMessage(SendMessageOnClickMethodName, this, SendMessageOptions.RequireReceiver);
 			}
 		}
 		if (OnRelease != null)

@@ -27,12 +27,12 @@ namespace Brass.Tests
 			GameSceneTests.ClearScene();
 		}
 
-		// The Host's lines: "next" is the popup's Next button (TutorialAdvanceButton: AdvanceTutorial on 02_UI);
-		// "=STATE" checks the chapter's step.
+		// The Host's lines: "next" taps the Next button of the popup up, "next chapter" and "menu" the last popup's
+		// next-chapter and menu buttons; "=STATE" checks the chapter's step.
 		public static TheoryData<int, string[]> Chapters = new TheoryData<int, string[]>
 		{
 			{ 1, new[] { "=C01S01", "next", "next", "next", "next", "next", "=C01S06",
-				"send 02_UI StartNextTutorial", "wait 3", "=C02S01" } },
+				"next chapter", "wait 3", "=C02S01" } },
 			{ 2, new[] { "=C02S01", "next", "next", "next", "next", "next", "next", "next", "=C02S08", "click Actions/01. ActionBuildIndustry",
 				"=C02S09", "send IndustrySlots/Preston/BuildingSlot_Preston_CottonMill_Port_Instance0 OnIndustrySlotClicked",
 				"=C02S10", "click SelectionPopup/Popup/ItemList/CottonMill_Tech1_Red_Instance0", "=C02S11",
@@ -44,7 +44,7 @@ namespace Brass.Tests
 				"=C02S24", "click Checklist/ConfirmButton", "wait 5", "=C02S26", "next", "=C02S27", "click Actions/01. ActionBuildIndustry", "=C02S28",
 				"send IndustrySlots/Wigan/BuildingSlot_Wigan_CoalMine_Instance0 OnIndustrySlotClicked", "=C02S29",
 				"click SelectionPopup/Popup/ItemList/CoalMine_Tech1_Red_Instance0", "=C02S30", "send Cards/CardsContainer/RegionCard_Wigan_Instance0 OnCardClicked", "=C02S31",
-				"click Checklist/ConfirmButton", "=C02S32", "send 02_UI StartNextTutorial", "wait 3", "=C03S01" } },
+				"click Checklist/ConfirmButton", "=C02S32", "next chapter", "wait 3", "=C03S01" } },
 			{ 3, new[] { "=C03S01", "next", "next", "next", "=C03S04", "click Actions/01. ActionBuildIndustry", "=C03S05",
 				"send IndustrySlots/Blackburn/BuildingSlot_Blackburn_IronWorks_Instance0 OnIndustrySlotClicked", "=C03S06",
 				"click SelectionPopup/Popup/ItemList/IronWorks_Tech1_Red_Instance0", "=C03S07",
@@ -57,7 +57,7 @@ namespace Brass.Tests
 				"click Checklist/ConfirmButton", "wait 5", "=C03S20", "click QuestionPopup/Popup/OkButton", "=C03S21",
 				"click IndustriesSummary/CottonMill_Tech1_Red_Instance2", "=C03S22", "send IndustriesDetails OnDevelopClicked", "=C03S23",
 				"send IndustrySlots/Blackburn/BuildingSlot_Blackburn_IronWorks_Instance0 OnIndustrySlotClicked", "=C03S24",
-				"send 02_UI StartNextTutorial", "wait 3", "=C04S01" } },
+				"next chapter", "wait 3", "=C04S01" } },
 			{ 4, new[] { "=C04S01", "next", "next", "next", "next", "=C04S05", "click Actions/03. ActionShip", "=C04S06", "click Checklist/BackButton", "=C04S07",
 				"click Actions/03. ActionShip", "=C04S08", "send Cards/CardsContainer/RegionCard_Preston_Instance1 OnCardClicked", "=C04S09",
 				"send IndustrySlots/Preston/BuildingSlot_Preston_CottonMill_Port_Instance0 OnIndustrySlotClicked", "=C04S10",
@@ -70,17 +70,17 @@ namespace Brass.Tests
 				"click SelectionPopup/Popup/ItemList/CottonMill_Tech1_Red_Instance1", "=C04S17",
 				"send IndustrySlots/Liverpool/BuildingSlot_Liverpool_Port_Instance0 OnIndustrySlotClicked", "=C04S18",
 				"click SelectionPopup/Popup/ItemList/Port_Tech1_Red_Instance0", "=C04S19", "click Checklist/ConfirmButton", "wait 20", "=C04S21",
-				"send 02_UI StartNextTutorial", "wait 3", "=C05S01" } },
+				"next chapter", "wait 3", "=C05S01" } },
 			{ 5, new[] { "=C05S01", "next", "next", "=C05S03", "click Actions/05. ActionTakeLoan", "=C05S04",
 				"send Cards/CardsContainer/RegionCard_Fleetwood_Instance0 OnCardClicked", "=C05S05", "send LoanPopup OnTakeLoan30", "=C05S06",
 				"send LoanPopup OnConfirmClicked", "wait 5", "=C05S08",
-				"send 02_UI StartNextTutorial", "wait 3", "=C07S01" } },
+				"next chapter", "wait 3", "=C07S01" } },
 			{ 7, new[] { "=C07S01", "next", "next", "next", "=C07S04", "click Actions/01. ActionBuildIndustry", "=C07S05",
 				"send IndustrySlots/Bolton/BuildingSlot_Bolton_IronWorks_Instance0 OnIndustrySlotClicked", "=C07S06", "click SelectionPopup/Popup/ItemList/IronWorks_Tech1_Red_Instance0",
 				"=C07S07", "send Cards/CardsContainer/RegionCard_Bolton_Instance0 OnCardClicked", "=C07S08", "send Markets OnCoalPrice05", "wait 5", "=C07S09",
-				"click Checklist/ConfirmButton", "wait 5", "=C07S10", "next", "wait 15", "=C07S12", "send 02_UI StartNextTutorial", "wait 3", "=C06S01" } },
+				"click Checklist/ConfirmButton", "wait 5", "=C07S10", "next", "wait 15", "=C07S12", "next chapter", "wait 3", "=C06S01" } },
 			{ 6, new[] { "=C06S01", "next", "next", "=C06S03", "next", "=C06S04", "send 02_UI GameReportClickHandler", "=C06S05", "next", "wait 5", "=C06S07", "next", "wait 5", "=C06S09",
-				"next", "wait 5", "=C06S10", "send 02_UI GameReportClickHandler", "=C06S11", "send 02_UI GoToTutorialMenu", "wait 5", "=HelpAndTutorialMenu" } },
+				"next", "wait 5", "=C06S10", "send 02_UI GameReportClickHandler", "=C06S11", "menu", "wait 5", "=HelpAndTutorialMenu" } },
 		};
 
 		[Theory]
@@ -105,13 +105,12 @@ namespace Brass.Tests
 		private void Do(string line)
 		{
 			output.WriteLine(line + "   [" + State() + "]");
+			line = line == "next" ? "click TutorialView/TutorialPopup(Clone)/Popup/NextButton"
+				: line == "next chapter" ? "click TutorialView/LastTutorialPopup(Clone)/Popup/NextChapterButton"
+				: line == "menu" ? "click TutorialView/LastTutorialPopup(Clone)/Popup/TutorialMenuButton" : line;
 			string[] words = line.Split(' ', 2);
 			switch (words[0])
 			{
-				case "next":
-					line = "send 02_UI AdvanceTutorial";
-					words = line.Split(' ', 2);
-					goto case "send";
 				case "click":
 					Assert.True(GameObject.Find(words[1]).GetComponent<tk2dUIItem>().SimulateClick(), line);
 					break;
