@@ -83,6 +83,9 @@ namespace Brass.Tests
 			Assert.Equal(30 - 12, player.Cash);
 			Assert.DoesNotContain(card, player.hand);
 			Last<BuildAction>();
+			// The game log's row of the turn tells of the build.
+			Send("02_UI", "GameLogClickHandler");
+			Assert.Equal("Action: Built INDUSTRY_COTTONMILL TECH_LEVEL 1 in Stockport (level 1)", GameObject.Find("GameLogPopup/Popup/ActionListPlaceholder/ActionList/GameList/List/ActionListItem_0_0/ActionText01").GetComponent<tk2dTextMesh>().text);
 		}
 
 		[Fact]

@@ -21,9 +21,9 @@ namespace Brass.Tests
 			Player r = GameLogic.CurrentPlayer();
 			BuildLinkAction link = new BuildLinkAction(r.hand[0], r, R("Manchester"), R("Bolton"), null);
 
-			Assert.Equal("REPLAY_BUILD_CHECKLIST_TEXT", ActionToTextConverter.GetActionTextForChecklist(build));
-			Assert.Equal("REPLAY_LOAN_CHECKLIST_TEXT", ActionToTextConverter.GetActionTextForChecklist(loan));
-			Assert.Equal("REPLAY_CONNECT_CHECKLIST_TEXT", ActionToTextConverter.GetActionTextForChecklist(link));
+			Assert.Equal(UIHelper.GetTranslatedPlayerColorText(p.Color) + " built INDUSTRY_COTTONMILL TECH_LEVEL 1 (level 1) in Manchester", ActionToTextConverter.GetActionTextForChecklist(build));
+			Assert.Equal(UIHelper.GetTranslatedPlayerColorText(q.Color) + " took a loan of £20", ActionToTextConverter.GetActionTextForChecklist(loan));
+			Assert.Equal(UIHelper.GetTranslatedPlayerColorText(r.Color) + " built a link from Manchester to Bolton", ActionToTextConverter.GetActionTextForChecklist(link));
 			Assert.Equal(2, GameLogic.GroupActions(GameLogic.GetActionsForGameTurn(0)).Count);
 		}
 

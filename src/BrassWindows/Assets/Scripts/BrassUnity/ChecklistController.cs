@@ -64,7 +64,7 @@ namespace BrassUnity
 
         public void CreateForTurnReplay(BrassInternals.Action action, ActionChecklistStep[] actionChecklistSteps)
         {
-            Title.text = action.GetPlayer().Name + ": " + Language.Get(action.GetType().Name, "Game");
+            Title.text = ActionToTextConverter.GetActionTextForChecklist(action);
             CreateSteps(actionChecklistSteps);
             SetButtonActive(ConfirmButton, false);
             SetButtonActive(CancelButton, false);
