@@ -198,6 +198,9 @@ namespace Brass.Tests
 			Send(Ui, "OnNewOnlineGameClicked");
 			Type("01_UI/03. Level/NewOnlineGameSetupView/Popup/GameNameEditBox", name);
 			Send("01_UI/03. Level/NewOnlineGameSetupView", "OnRedSlotToggle");
+			// Green, then a game for three: Green closes and the creator's seat moves back to Red.
+			Send("01_UI/03. Level/NewOnlineGameSetupView", "OnGreenSlotToggle");
+			Send("01_UI/03. Level/NewOnlineGameSetupView", "OnOnlineGameTotalPlayersPrev");
 			Send(Ui, "OnNewOnlineGameCreateClicked");
 			Assert.Equal(name, Text("01_UI/02. Level/OnlineGameView" + item + "/GameName"));
 			Send(Ui, "OnLogoutClicked");

@@ -474,6 +474,7 @@ namespace BrassUnity
 				if (this.GreenPlayerConfig.playerType == OnlineGamePlayerType.LOCAL_PLAYER)
 				{
 					this.RedPlayerConfig.playerType = OnlineGamePlayerType.LOCAL_PLAYER;
+					this.JoiningPlayer = this.RedPlayerConfig.GetPlayer();
 					this.UpdateSlotIcon(this.RedPlayerConfig, this.RedToggleSlotIcon);
 				}
 				this.GreenPlayerConfig.playerType = OnlineGamePlayerType.CLOSED_SLOT;
