@@ -34,7 +34,7 @@ namespace BrassUnity {
 		}
 
 		void OnPreviousPopupHidden() {
-			if (this.popups != null && this.popups.Length > 0) {
+			if (this.popups != null && this.nextPopupIndex < this.popups.Length) {
 				this.currentPopup = 
 					Instantiate(
 						this.popups[this.nextPopupIndex],
