@@ -378,8 +378,8 @@ public class ResourcePopoversController : MonoBehaviour {
         visibleArea.size = visibleAreaSize;
 
         var visibleAreaCenter = visibleArea.center;
-        visibleAreaCenter.x = visibleAreaCenter.x - marginRight + marginLeft;
-        visibleAreaCenter.y = visibleAreaCenter.y - marginTop + marginBottom;
+        visibleAreaCenter.x = visibleAreaCenter.x + (marginLeft - marginRight) / 2f;
+        visibleAreaCenter.y = visibleAreaCenter.y + (marginBottom - marginTop) / 2f;
         visibleArea.center = visibleAreaCenter;
     }
 }
