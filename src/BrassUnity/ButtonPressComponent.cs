@@ -124,7 +124,7 @@ namespace BrassUnity
 			transform.localPosition = tweenTargetPosition;
 			internalTweenInProgress = false;
 			
-			if (!canButtonBeHeldDown || buttonUpHappened)
+			if ((!canButtonBeHeldDown || buttonUpHappened) && tweenTargetPosition != onUpPosition)
 			{
 				if (tweenDuration <= 0)
 				{
