@@ -47,5 +47,36 @@ namespace Brass.Tests
 			// One loan of the 25: one step of 4%.
 			Assert.Equal(before + 100f / 25, World.Instance.NativePlatform.GetAchievementPercentage("TAKE_LOANS_25"), 3);
 		}
+
+		[Fact]
+		public void AtTheGamesEndOnlyTheWinnerCanWinWithNoLoans()
+		{
+			Player p = NewGame();
+			GameLogic.TypeOfGame = GameLogic.GameType.LOCAL_GAME;
+			AchievementController achievements = new AchievementController();
+			achievements.Register();
+			try
+			{
+				// p, who took a loan, ends the game ahead; the other local players took none, but lost.
+				new TakeLoanAction(p.hand[0], p, 10).Execute();
+				Place(p.cottonMills.Pop(), "Bolton", 0).Flipped = true;
+				ToRailEra();
+				foreach (Player player in S.Players)
+				{
+					player.hand.Clear();
+				}
+				S.CardDeck.Clear();
+				S.IsEndOfPeriod = true;
+				GameLogic.EndPeriod();
+			}
+			finally
+			{
+				achievements.Unregister();
+			}
+
+			Assert.Equal(Periods.Endgame, S.Period);
+			Assert.Same(p, GameLogic.GetPlayersInWinningOrder()[0]);
+			Assert.Equal(0f, World.Instance.NativePlatform.GetAchievementPercentage("WIN_WITH_NO_LOANS"));
+		}
 	}
 }

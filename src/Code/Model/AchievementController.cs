@@ -213,7 +213,7 @@ public class AchievementController : GameStateObserver
 						}
 					}
 						
-					if ( !tookLoanInGame )
+					if ( !tookLoanInGame && p == winner )
 					{
 						AdvanceWinWithNoLoans();
 					}
