@@ -846,7 +846,7 @@ namespace BrassInternals
 				//from the build list, keep cottons within distance 1
 				List<BuildingSlot> condensedBuildingSlots = new List<BuildingSlot>();
 				foreach(BuildingSlot bs in validBuildingSlots) {
-					if(regDistMap[bs.GetRegion()] <= 1) {
+					if(regDistMap.ContainsKey(bs.GetRegion()) && regDistMap[bs.GetRegion()] <= 1) {
 						condensedBuildingSlots.Add(bs);
 					}
 				}
@@ -923,7 +923,7 @@ namespace BrassInternals
 				bool sellAbleCotton = false;
 				Dictionary<Region,int> regDistMap = DistanceMap(GetDistantMarketRegions(includePorts));
 				foreach (Building b in GameLogic.GetBuildingsOwnedBy(GameLogic.CurrentPlayer())) {
-					if (!b.Flipped & b is CottonMill & regDistMap[b.GetRegion()] == 1) {
+					if (!b.Flipped & b is CottonMill & regDistMap.ContainsKey(b.GetRegion()) && regDistMap[b.GetRegion()] == 1) {
 						sellAbleCotton = true;
 					}
 				}
@@ -938,7 +938,7 @@ namespace BrassInternals
 					List<BuildingSlot> validCottonSlots = GameLogic.GetValidBuildingSlotsForBuildAction (typeof(CottonMill));
 					BuildingSlot targetIndustrialSlot = null;
 					foreach(BuildingSlot slot in validCottonSlots) {
-						if(regDistMap[slot.GetRegion()] == 0) {
+						if(regDistMap.ContainsKey(slot.GetRegion()) && regDistMap[slot.GetRegion()] == 0) {
 							targetIndustrialSlot = slot;
 						}
 					}
@@ -959,7 +959,7 @@ namespace BrassInternals
 				bool sellAbleCotton = false;
 				Dictionary<Region,int> regDistMap = DistanceMap(GetDistantMarketRegions(includePorts));
 				foreach (Building b in GameLogic.GetBuildingsOwnedBy(GameLogic.CurrentPlayer())) {
-					if (!b.Flipped & b is CottonMill & regDistMap[b.GetRegion()] == 0) {
+					if (!b.Flipped & b is CottonMill & regDistMap.ContainsKey(b.GetRegion()) && regDistMap[b.GetRegion()] == 0) {
 						sellAbleCotton = true;
 					}
 				}
