@@ -250,6 +250,8 @@ namespace BrassUnity
         protected virtual void HidePopupComplete()
         {
             IsPopupVisible = false;
+            IsOnLeft = false;
+            IsOnRight = false;
             StartLocation = new Vector3(0, 0, Popup.transform.position.z);
             CloseComplete(wasCanceled);
         }
