@@ -145,6 +145,34 @@ namespace Brass.Tests
 		}
 
 		[Fact]
+		public void PlayTappedAgainWhileTheNewspaperSlidesOutClosesItOnce()
+		{
+			GameplayView view = LoadGameScene(TestGame.Players(3));
+			NewTurnPopupController newspaper = GameObject.Find("NewTurnPopup").GetComponent<NewTurnPopupController>();
+			Engine.RunFor(3f);
+			Assert.True(newspaper.IsNewTurnPopupVisible);
+
+			// The game's log (Debug) is read: a second close would fire the presenter's trigger again, which it refuses.
+			System.IO.TextWriter stdout = System.Console.Out;
+			System.IO.StringWriter log = new System.IO.StringWriter();
+			System.Console.SetOut(log);
+			try
+			{
+				GameObject.Find("NewTurnPopup").SendMessage("OnPlayButton", null, SendMessageOptions.RequireReceiver);
+				Engine.RunFrame();
+				GameObject.Find("NewTurnPopup").SendMessage("OnPlayButton", null, SendMessageOptions.RequireReceiver);
+				Engine.RunFor(3f);
+			}
+			finally
+			{
+				System.Console.SetOut(stdout);
+			}
+
+			Assert.DoesNotContain("Exception", log.ToString());
+			Assert.Equal(GameplayState.ReadyToStartAction, PresenterState(view));
+		}
+
+		[Fact]
 		public void HumanLoanIsCancelledThenTakenThroughItsChecklist()
 		{
 			GameplayView view = LoadGameScene(TestGame.Players(3));

@@ -90,6 +90,8 @@ namespace BrassUnity
 
         private KeyboardInputManager KeyboardInputManager;
 
+        private bool IsNewTurnPopupHiding;
+
 		/// <summary>
 		/// Initialization method.
 		/// </summary>
@@ -158,8 +160,9 @@ namespace BrassUnity
 
         public void HideNewTurnPopup(bool skip)
 		{
-            if ( IsNewTurnPopupVisible )
+            if ( IsNewTurnPopupVisible && !IsNewTurnPopupHiding )
             {
+                IsNewTurnPopupHiding = true;
                 KeyboardInputManager.PopViewFromStack(this);
 
 				HOTween.To(Popup.transform, GameUIProperties.NewTurnPopupShowTime,
@@ -168,6 +171,7 @@ namespace BrassUnity
 					.OnComplete(() =>
 							{
 								IsNewTurnPopupVisible = false;
+								IsNewTurnPopupHiding = false;
                                 if (skip)
                                 {
 								    this.SkipTurnReplay();
