@@ -114,6 +114,10 @@ namespace BrassUnity
 		public override void HidePopup()
 		{
 			Input.PopScrollableAreaComponentFromStack(ScrollableAreaIntroduction);
+			Input.PopScrollableAreaComponentFromStack(ScrollableAreaIndustries);
+			Input.PopScrollableAreaComponentFromStack(ScrollableAreaMechanics);
+			Input.PopScrollableAreaComponentFromStack(ScrollableAreaActions);
+			Input.PopScrollableAreaComponentFromStack(ScrollableAreaStrategy);
 			base.HidePopup();
 		}
 
