@@ -825,8 +825,7 @@ public class ScrollableAreaComponent : MonoBehaviour {
 
 	private Vector3 CalculateClickWorldPos(Gesture gesture)
 	{
-		Vector3 tmp = gesture.GetTouchToWordlPoint(this.transform.position.z, false);
-		return tmp;
+		return gesture.GetTouchToWordlPoint(this.transform.position.z, false);
 	}
 
 	private Vector3 GetPinchZoomCenterOffset(Gesture gesture, Vector3 contentContainerPositionLocal) {
